@@ -1,0 +1,12 @@
+using UnityEngine;
+using AchievementsSystem;
+namespace Achievements{
+	public class MyClass {
+	
+		public MyClass () {
+			
+		}
+	}
+
+	
+}

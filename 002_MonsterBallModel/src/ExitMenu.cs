@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ExitMenu : MonoBehaviour
+{
+	public GoToScreen exitButton;
+	
+	void BeforeLoad(GUIScreens from)
+	{
+		exitButton.screen = GUIScreens.DemoPopupMenu;
+	}
+}

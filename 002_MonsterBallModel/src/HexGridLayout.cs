@@ -1,0 +1,11 @@
+using NetworkedCombatEngine.Common;
+using MessageBrockerSystem;
+using UnityEngine;
+
+public class HexGridLayout : GridLayout {
+	public override Vector3 GetOffset(int i, int j, float angle, float scale) {
+		float x = i % 2 != 0 ? 0.866F * scale : 0;
+		Vector3 offset = new Vector3((i*1.5F) * scale, 0, ((j*1.732F) * scale) + x);
+		return GridHelper.rotatePoint(offset, angle);
+	}
+}

@@ -1,0 +1,141 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using MonsterBallModel;
+
+namespace MonsterBallAI
+{
+    public abstract class BasePlan
+    {
+        #region Common
+        private MBAI ai;
+        protected ArrayList tasks;
+        protected ArrayList assignments;
+
+        protected BasePlan()
+        {
+        }
+
+        public MBAI AI
+        {
+            get { return ai; }
+            set { ai = value; }
+        }
+        #endregion Common
+    
+        public abstract Decision MakeDecision();
+
+    
+        #region MakeTaskManagement
+        protected void GeneratePossibleAssignments()
+        {
+            assignments = new ArrayList();
+            MonsterBallUnit myUnit;
+            foreach (MonsterBallUnit unit in AIHelper.MyUnits)
+            {
+                myUnit = (MonsterBallUnit)unit;
+                UnitTask task;
+                foreach (UnitTask currenTask in tasks)
+                {
+                    task = (UnitTask)currenTask;
+                    if (task.IsSuitable(myUnit))
+                    {
+                        assignments.Add(new TaskAssignment(task, myUnit));
+                    }
+                }
+            }
+        }
+
+        protected Decision ChoseTheBestAssignment()
+        {
+            if (assignments.Count == 0)
+            {
+                return new Decision();
+            }
+            assignments.Sort(new AssignmentScoreComparer());
+
+            if (MonsterBallInit.Difficulty == AIDifficulty.Hard)
+            {
+                return ChoseAssignment(0, 0);
+            }
+            else if (MonsterBallInit.Difficulty == AIDifficulty.Medium)
+            {
+                return ChoseAssignment(0, 2);
+            }
+            else
+            {
+                return ChoseAssignment(0, 6);
+            }
+        }
+        private Decision ChoseAssignment(int minValue, int maxValue)
+        {
+            Random ran = new Random();
+            int number = ran.Next(minValue, maxValue + 1);
+            TaskAssignment first = ChoseAssignmentByNumber(number);
+            return RandomlyPickAssignment(first);
+        }
+
+        private TaskAssignment ChoseAssignmentByNumber(int number)
+        {
+            int i = 1;
+            int decreaseCounter = 0;
+            TaskAssignment fakeBestOne = (TaskAssignment)assignments[0];
+            while (i < assignments.Count && decreaseCounter < number)
+            {
+                TaskAssignment assignment = (TaskAssignment)assignments[i];
+                if (assignment.Score < fakeBestOne.Score)
+                {
+                    fakeBestOne = assignment;
+                    decreaseCounter++;
+                }
+                i++;
+            }
+            return fakeBestOne;
+        }
+        private Decision RandomlyPickAssignment(TaskAssignment first)
+        {
+            ArrayList assignmentsWithTheSameScore = new ArrayList();
+            assignmentsWithTheSameScore.Add(first);
+            TaskAssignment assignment;
+            foreach (TaskAssignment currentAssignment in assignments)
+            {
+                assignment = (TaskAssignment)currentAssignment;
+                if (assignment != first && first.Score == assignment.Score)
+                {
+                    assignmentsWithTheSameScore.Add(assignment);
+                }
+            }
+            Random ran = new Random();
+            int x = ran.Next(0, assignmentsWithTheSameScore.Count);
+            return (((TaskAssignment)assignmentsWithTheSameScore[x])).GetDecision();
+        }
+
+        private class AssignmentScoreComparer : IComparer
+        {
+            public AssignmentScoreComparer()
+            {
+            }
+
+            public int Compare(object x, object y)
+            {
+                TaskAssignment a = (TaskAssignment)x;
+                TaskAssignment b = (TaskAssignment)y;
+                if (a.Score > b.Score)
+                {
+                    return -1;
+                }
+                if (a.Score < b.Score)
+                {
+                    return 1;
+                }
+                else
+                {
+                    return 0;
+                }
+
+            }
+
+        }
+        #endregion MakeTaskManagement
+    }
+}

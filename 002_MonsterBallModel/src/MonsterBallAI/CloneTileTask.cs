@@ -1,0 +1,50 @@
+using NetworkedCombatEngine;
+using MonsterBallModel;
+
+namespace MonsterBallAI
+{
+	public class CloneTileTask: UnitTask
+	{
+	    public CloneTileTask(Target target) : base(target)
+		{
+		}
+		
+		public override double GetGeneralPriority()
+		{
+			return 2.0;
+		}
+		
+		public override bool IsSuitable(MonsterBallUnit unit)
+	    {
+			if (unit.Mode == MonsterBallUnitMode.Fortress || unit.Mode == MonsterBallUnitMode.Bazooka)
+			{
+				return false;
+			}
+			
+			cachedPath = AIHelper.GetPath(unit, taskTarget.Tile);
+            if (cachedPath.Count > 0)
+            {
+				cachedDecisionTile = AIHelper.GetLongestTileToMove(cachedPath);
+				if (cachedDecisionTile == null)
+				{
+					return false;
+				}
+				cachedDistance = cachedPath.Count - 1;
+				return true;
+			}
+			return false;
+	    }
+	    
+	    public override double GetPriorityModifier(MonsterBallUnit unit, out bool countDistance)
+	    {
+			double result = unit.Life / 10.0;
+			
+			if (AIHelper.EnemyUnitsCount > AIHelper.MyUnitsCount)
+			{
+				result += (AIHelper.EnemyUnitsCount - AIHelper.MyUnitsCount) / 4; 
+			}
+			countDistance = true;
+			return result;
+	    }
+	}
+}

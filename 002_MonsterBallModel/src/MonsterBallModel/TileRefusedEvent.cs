@@ -1,0 +1,12 @@
+using ActiveModel;
+using NetworkedCombatEngine;
+
+
+namespace	MonsterBallModel
+{
+	public class TileRefusedEvent	: BaseEvent, IResultEvent
+	{
+		public TileRefusedEvent( )
+		{}
+	}
+}
