@@ -1,0 +1,9 @@
+namespace ActiveModel
+{
+	public enum ModelValueType
+	{
+		Value,
+		Model,
+		Array
+	}
+}

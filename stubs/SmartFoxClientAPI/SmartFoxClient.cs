@@ -1,0 +1,1 @@
+namespace SmartFoxClientAPI { public class SmartFoxClient { } }
