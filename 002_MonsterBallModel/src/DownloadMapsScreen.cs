@@ -173,7 +173,7 @@ public class DownloadMapsScreen : MonoBehaviour,IScrollListDispatcher
 			LevelIcon icon = objects[i].GetComponent(typeof(LevelIcon)) as LevelIcon;
 			
 			icon.icon.renderer.material.mainTexture = MapIconGenerator.GenerateIconForMapFromData(description.Name,(string)icons[description.Name]);
-			if (description.GameMode==MonsterBallModel.GameMode.Annihilation)
+			if (description.GameMode==MonsterBallModel.MonsterBallGame.Simple)
 			{
 				icon.levelType.mesh = icon.annihilationIcon;
 			}

@@ -176,7 +176,9 @@ public class GameMenu : MonoBehaviour, IMessageSubscriber, IUnityEventHandler, I
 	}
 	
 	public void UpdateEvent () {
-		if (GUIController.Instance.State != TransitionState.NotLoading || GUIController.Instance.CurrentScreen != currentScreen) return; //no action on popup if this screen isn't active
+		if (GUIController.Instance.State != GUIStates.Ready || GUIController.Instance.CurrentScreen != currentScreen) return; //no action on popup if this screen isn't active
+		if (popupManager != null && !popupManager.DisplayingOrFading && popupManager.PopupsCount > 0)
+			popupManager.DisplayPopups();
 		if (popupManager != null)
 			popupManager.UpdateSelf();
 	}

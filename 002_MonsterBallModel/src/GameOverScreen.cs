@@ -48,7 +48,7 @@ public class GameOverScreen : MonoBehaviour, IGUIAlign
 	
 	private void LateUpdate()
 	{
-		if (GUIController.Instance.State != GUIController.ScreenState.Idle || GUIController.Instance.CurrentScreen != GUIScreens.GameOverMenu)
+		if (GUIController.Instance.State != GUIStates.Ready || GUIController.Instance.CurrentScreen != GUIScreens.GameOverMenu)
 			return; 
 
 		if(!animating)
@@ -136,7 +136,7 @@ public class GameOverScreen : MonoBehaviour, IGUIAlign
 			}
 			else
 			{
-				if (GameController.Mode == PlayerMode.SinglePlayer && winPlayer.Tag == "green") {
+				if (GameController.Mode == PlayerMode.AI && winPlayer.Tag == "green") {
 					playNextButton.active = true;
 				}
 				winText.text = "The winner is ...";

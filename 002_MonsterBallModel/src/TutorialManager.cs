@@ -137,6 +137,7 @@ public class TutorialManager : MonoBehaviour
 	
 	public void Check () 
 	{
+		TurnFinished();
 	}
 	
 	public void TurnFinished() 
@@ -505,7 +506,7 @@ public class TutorialManager : MonoBehaviour
 	
 	private void CheckBoard0Scene0()
 	{
-		if(model.Grid.GetTile(1,1).IsEmpty())
+		if(model.Grid.GetTile(2,2).IsEmpty())
 		{
 			Debug.Log ("NEXT");
 			sceneNumber ++;
@@ -606,7 +607,7 @@ public class TutorialManager : MonoBehaviour
 		if(boardNumber == 0)
 		{
 			model = Combat.Model as MBModel;
-			model.Game = Combat.GameMode as MonsterBallGame;
+			model.Game = (MonsterBallGame)Combat.GameMode;
 			Combat.TurnController.OneUnitPerTurn = true;
 				
 				InitPlayers();
@@ -632,7 +633,7 @@ public class TutorialManager : MonoBehaviour
 			if(sceneNumber == 0)
 			{
 				model = Combat.Model as MBModel;
-				model.Game = Combat.GameMode as MonsterBallGame;
+				model.Game = (MonsterBallGame)Combat.GameMode;
 				Combat.TurnController.OneUnitPerTurn = true;
 				
 				InitPlayers();
@@ -661,7 +662,7 @@ public class TutorialManager : MonoBehaviour
 			else if(sceneNumber == 2)
 			{
 				model = Combat.Model as MBModel;
-				model.Game = Combat.GameMode as MonsterBallGame;
+				model.Game = (MonsterBallGame)Combat.GameMode;
 				Combat.TurnController.OneUnitPerTurn = true;
 				
 				InitPlayers();
@@ -687,7 +688,7 @@ public class TutorialManager : MonoBehaviour
 			else if(sceneNumber == 3)
 			{
 				model = Combat.Model as MBModel;
-				model.Game = Combat.GameMode as MonsterBallGame;
+				model.Game = (MonsterBallGame)Combat.GameMode;
 				Combat.TurnController.OneUnitPerTurn = true;
 				
 				InitPlayers();
@@ -717,7 +718,7 @@ public class TutorialManager : MonoBehaviour
 		else if(boardNumber == 2)
 		{
 			model = Combat.Model as MBModel;
-			model.Game = Combat.GameMode as MonsterBallGame;
+			model.Game = (MonsterBallGame)Combat.GameMode;
 			Combat.TurnController.OneUnitPerTurn = true;
 				
 			InitPlayers();

@@ -358,7 +358,7 @@ public class GameController : MonoBehaviour
     // handles remote connection error
     private void ConnectionError()
     {
-        if ((GUIController.Instance.State != GUIState.Single) || (GUIController.Instance.CurrentScreen != GUIScreens.GameMenu))
+        if ((GUIController.Instance.State != GUIStates.Ready) || (GUIController.Instance.CurrentScreen != GUIScreens.GameMenu))
         {
             return;
         }

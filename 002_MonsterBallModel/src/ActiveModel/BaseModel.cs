@@ -158,7 +158,7 @@ namespace ActiveModel
 
 		private Hashtable BuildMap()
 		{
-			FieldInfo[] fields = this.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
+			FieldInfo[] fields = this.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 			
 			Hashtable m = new Hashtable();
 			foreach(FieldInfo field in fields)
@@ -185,7 +185,7 @@ namespace ActiveModel
 				return;
 			}
 			
-			FieldInfo[] fields = this.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
+			FieldInfo[] fields = this.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 			
 			foreach(FieldInfo field in fields)
 			{
@@ -257,7 +257,7 @@ namespace ActiveModel
 			foreach (XmlNode fieldNode in fieldNodes)
 			{				
 				// get the appropriate fieldnode
-				FieldInfo field = classType.GetField(fieldNode.Attributes["name"].Value, BindingFlags.Public | BindingFlags.Instance);
+				FieldInfo field = classType.GetField(fieldNode.Attributes["name"].Value, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 				SetFieldValue(field, fieldNode.Attributes["value"].Value);
 			}
 			
@@ -265,7 +265,7 @@ namespace ActiveModel
 			
 			foreach(XmlNode modelNode in modelNodes)
 			{	
-				FieldInfo field = classType.GetField(modelNode.Attributes["name"].Value, BindingFlags.Public | BindingFlags.Instance);
+				FieldInfo field = classType.GetField(modelNode.Attributes["name"].Value, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 				SetModelValue(field, modelNode);
 			}
 
@@ -273,7 +273,7 @@ namespace ActiveModel
 			
 			foreach(XmlNode arrayNode in arrayNodes)
 			{	
-				FieldInfo field = classType.GetField(arrayNode.Attributes["name"].Value, BindingFlags.Public | BindingFlags.Instance);
+				FieldInfo field = classType.GetField(arrayNode.Attributes["name"].Value, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 				SetArrayValue(field, arrayNode);
 			}
 		}

@@ -229,7 +229,7 @@ namespace ActiveModel
 			
 			if (type == ModelValueType.Value)
 			{
-				return "<field name=\"" + name + "\" value=\""+value+"\" />";
+				return "<field name=\"" + name + "\" value=\""+System.Security.SecurityElement.Escape(Convert.ToString(value))+"\" />";
 			}
 			else if (type == ModelValueType.Model)
 			{

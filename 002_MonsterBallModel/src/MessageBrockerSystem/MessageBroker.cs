@@ -4,6 +4,22 @@ namespace MessageBrockerSystem
 {
 	public class Message
 	{
+		// message ids of the "GameActionMessages" queue (0, 2, 6, 7 and 8 are fixed by the senders)
+		public static class Type
+		{
+			public const int GameRestart = 0;
+			public const int GameFinished = 1;
+			public const int GameWon = 2;
+			public const int GameLost = 3;
+			public const int GameDraw = 4;
+			public const int TurnStarted = 5;
+			public const int Kill = 6;
+			public const int SpecialTileActivated = 7;
+			public const int Infection = 8;
+			public const int Death = 9;
+			public const int GameWonOnline = 11;
+		}
+
 		object sender;
 		int messageType;
 		object messageObject;

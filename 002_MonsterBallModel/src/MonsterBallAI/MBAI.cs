@@ -1,7 +1,6 @@
 using System;
 using NetworkedCombatEngine;
 using MonsterBallModel;
-using NetworkedCombatEngine.Combat;
 using AStar;
 
 namespace MonsterBallAI
@@ -109,11 +108,11 @@ namespace MonsterBallAI
             Decision d = decision;
             if (d.Type == DecisionType.Action)
             {
-                ActionResolver.PerformAction(d.Action);
+                Combat.ActionResolver.PerformAction(d.Action);
             }
             else
             {
-                ActionResolver.PerformAction(new NextTurnAction(player));
+                Combat.ActionResolver.PerformAction(new NextTurnAction(player));
             }
         }
     }

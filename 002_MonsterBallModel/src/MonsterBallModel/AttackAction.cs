@@ -1,7 +1,6 @@
 using System.Collections;
 
 using NetworkedCombatEngine;
-using NetworkedCombatEngine.Combat;
 using NetworkedCombatEngine.Common;
 using ActiveModel;
 using MessageBrockerSystem;

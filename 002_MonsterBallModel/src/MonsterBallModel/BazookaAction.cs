@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 
 using NetworkedCombatEngine;
-using NetworkedCombatEngine.Combat;
 using NetworkedCombatEngine.Common;
 using ActiveModel;
 

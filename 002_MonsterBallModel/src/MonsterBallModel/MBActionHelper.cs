@@ -597,6 +597,10 @@ public static class MBActionHelper
         }
         else if (targetTile.Type == TileType.Fortress)
         {
+            unit.Mode = MonsterBallUnitMode.Fortress;
+            unit.ModeCounter = 0;
+            resultEvents.Add(new FortressTileEvent(targetTile, true));
+            logToServer = true;
         }
         else if (targetTile.Type == TileType.Bazooka)
         {
@@ -606,6 +610,8 @@ public static class MBActionHelper
         }
         else if (targetTile.Type == TileType.Explode)
         {
+            ExplodeBall(model, unit, resultEvents);
+            logToServer = true;
         }
         else if (targetTile.Type == TileType.Clone)
         {
@@ -616,6 +622,12 @@ public static class MBActionHelper
         }
         else if (targetTile.Type == TileType.ExtraTurn)
         {
+            if (!NetworkedCombatEngine.Combat.ActionResolver.VirtualMode)
+            {
+                unit.Owner.ExtraTurns++;
+                resultEvents.Add(new ExtraTurnEvent(targetTile));
+            }
+            logToServer = true;
         }
         else if (targetTile.Type == TileType.Sickness)
         {

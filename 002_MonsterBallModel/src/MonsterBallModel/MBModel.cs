@@ -186,6 +186,11 @@ namespace	MonsterBallModel
 		
 		public MBTileModel GetBase( string tag )
 		{
+			foreach( MBTileModel tile in grid.Tiles )
+			{
+				if ( tile.Type == TileType.Base && tile.Tag == tag )
+					return tile;
+			}
 			return null;
 		}
 	}

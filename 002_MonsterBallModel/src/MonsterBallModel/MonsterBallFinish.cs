@@ -72,9 +72,28 @@ namespace MonsterBallModel
         /// Check if the game is over by bases state.
         /// </summary>
         private static void CheckGameOverByBasesState() {
+            CheckBase(model.GetBase("red"));
+            if (Combat.State == CombatState.Game) {
+                CheckBase(model.GetBase("green"));
+            }
 		}
 		
+        /// <summary>
+        /// An enemy ball on the base wins the game for its owner.
+        /// </summary>
         private static void CheckBase(TileModel b) {
+            if (b != null && !b.IsEmpty()) {
+                MonsterBallUnit unit = model.GetUnit(b.UnitId);
+                if (unit.Mode != MonsterBallUnitMode.White && unit.Owner.Tag != b.Tag) {
+                    Combat.State = CombatState.Finished;
+                    Combat.PlayerManager.SetPlayerWon(unit.OwnerId);
+                    foreach (Player pl in Combat.PlayerManager.Players) {
+                        if (pl != unit.Owner) {
+                            Combat.PlayerManager.SetPlayerLost(pl.Id);
+                        }
+                    }
+                }
+            }
 		}
     }
 }

@@ -85,6 +85,13 @@ namespace MonsterBallModel
                     player2Name = (string)args[2];
                 }
 
+                if (xmldoc == null)
+                {
+                    // no level chosen: the random board
+                    model.Game = (MonsterBallGame)Combat.GameMode;
+                }
+                else
+                {
                 MapSaveLoad.LoadDescription(xmldoc, out description);
                 // set network test mode if needed
                 if (description.Name == "networkTest")
@@ -93,6 +100,7 @@ namespace MonsterBallModel
                 }
                 // load game mode from map
                 model.Game = description.GameMode;
+                }
 			}
             InitPlayers(player1Name, player2Name);
             if (!Combat.ReplayMode) {
@@ -106,6 +114,7 @@ namespace MonsterBallModel
                 {
                     MessageBrockerSystem.MessageBroker.Instance.Enabled = false;
                 }
+                MessageBrockerSystem.MessageBroker.Instance.SendMessage("GameActionMessages", new MessageBrockerSystem.Message(null, MessageBrockerSystem.Message.Type.GameRestart, null));
             } else {
                 Combat.InitReplay();
                 model = Combat.Model as MBModel;
@@ -257,6 +266,7 @@ namespace MonsterBallModel
             Combat.Model = model;
             model.Grid.SetLinks();
             Combat.PlayerManager.Load(xmldoc);
+            AchievementsSystem.Achievement.achievementsPlayer = Combat.PlayerManager.GetPlayerByTag("green");
             Combat.TurnController.Load(xmldoc);
             Combat.TurnController.Units = model.Units;
             Combat.TurnController.Players = Combat.PlayerManager.Players;

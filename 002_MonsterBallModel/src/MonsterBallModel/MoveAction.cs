@@ -46,8 +46,8 @@ public class MoveAction : NetworkedCombatEngine.BaseAction, NetworkedCombatEngin
     public static ArrayList CalculatePath(NetworkedCombatEngine.TileModel t1, NetworkedCombatEngine.TileModel t2, MBModel model)
     {
         AStar.AStar engine = MonsterBallHelper.Astar;
-        HexNode hn2 = new HexNode(t2, model.Grid);
-        HexNode hn1 = new HexNode(t1, model.Grid, null, hn2);
+        HexNode hn2 = new HexNode(t2, model.Grid, null, null, 0);
+        HexNode hn1 = new HexNode(t1, model.Grid, null, hn2, 0);
         engine.FindPath(hn1, hn2);
         return engine.Solution;
     }

@@ -1,0 +1,9 @@
+/// <summary>
+/// Difficulty of the computer opponent.
+/// </summary>
+public enum AIDifficulty
+{
+	Easy,
+	Medium,
+	Hard
+}

@@ -1,0 +1,10 @@
+namespace AchievementsSystem
+{
+	/// <summary>
+	/// Message types of the "AchievementReachedMessages" queue.
+	/// </summary>
+	public enum AchievementMessage
+	{
+		AchievementReached = 10
+	}
+}

@@ -1,0 +1,6 @@
+// Receives the frame callbacks that UnityEvents forwards.
+public interface IUnityEventHandler
+{
+	void UpdateEvent();
+	void LateUpdateEvent();
+}

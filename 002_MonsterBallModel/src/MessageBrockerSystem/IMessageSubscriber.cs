@@ -1,0 +1,7 @@
+namespace MessageBrockerSystem
+{
+	public interface IMessageSubscriber
+	{
+		void OnMessage(Message msg);
+	}
+}

@@ -1,0 +1,4 @@
+namespace MessageBrockerSystem
+{
+	public delegate void MessageDelegate(Message msg);
+}

@@ -1,0 +1,8 @@
+namespace MonsterBallAI
+{
+	public enum DecisionType
+	{
+		Action,
+		NextPlayer
+	}
+}

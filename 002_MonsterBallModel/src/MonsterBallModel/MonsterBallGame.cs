@@ -1,0 +1,11 @@
+namespace MonsterBallModel
+{
+	/// <summary>
+	/// Game modes: annihilation and base capturing.
+	/// </summary>
+	public enum MonsterBallGame
+	{
+		Simple = 0,
+		BaseCapturing = 1
+	}
+}

@@ -1,0 +1,13 @@
+namespace MonsterBallModel
+{
+	/// <summary>
+	/// Ball modes, stored as int in the unit.
+	/// </summary>
+	public enum MonsterBallUnitMode
+	{
+		Normal = 0,
+		White,
+		Bazooka,
+		Fortress
+	}
+}

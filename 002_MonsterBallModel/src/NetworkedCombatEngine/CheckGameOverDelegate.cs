@@ -1,0 +1,4 @@
+namespace NetworkedCombatEngine
+{
+	public delegate void CheckGameOverDelegate();
+}

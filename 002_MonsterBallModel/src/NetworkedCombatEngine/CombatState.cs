@@ -1,0 +1,11 @@
+namespace NetworkedCombatEngine
+{
+	public enum CombatState
+	{
+		Challenge,
+		Ready,
+		Game,
+		Finished,
+		Draw
+	}
+}

@@ -1,0 +1,6 @@
+using System.Collections;
+
+namespace NetworkedCombatEngine
+{
+	public delegate void InvokeMethod(Hashtable args);
+}

@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine.Texture (Unity 3): base of textures.
+namespace UnityEngine
+{
+	public class Texture : Object
+	{
+		public virtual int width { get { return 0; } }
+		public virtual int height { get { return 0; } }
+	}
+}

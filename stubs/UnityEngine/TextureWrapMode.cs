@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.TextureWrapMode (Unity 3): how a texture wraps.
+namespace UnityEngine
+{
+	public enum TextureWrapMode
+	{
+		Repeat = 0, Clamp = 1
+	}
+}

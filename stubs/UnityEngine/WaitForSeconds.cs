@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.WaitForSeconds (Unity 3): a coroutine yielding it resumes once that much game time has passed.
+namespace UnityEngine
+{
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal float seconds;
+
+		public WaitForSeconds(float seconds)
+		{
+			this.seconds = seconds;
+		}
+	}
+}

@@ -1,0 +1,401 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Threading;
+using MonsterBallModel;
+using NetworkedCombatEngine;
+using UnityEngine;
+using Xunit;
+
+// Games played through GameController and BallsGameView on the engine stand-in, with the objects a scene would hold.
+public class GameTests : IDisposable
+{
+	private readonly string dir = Path.Combine(Path.GetTempPath(), "mb-game-" + Guid.NewGuid());
+	private readonly string oldDir = Directory.GetCurrentDirectory();
+	private GameController controller;
+	private BallsGameView view;
+	private Camera camera;
+
+	public GameTests()
+	{
+		Directory.CreateDirectory(dir);
+		Directory.SetCurrentDirectory(dir);
+		EngineHost.Reset();
+		EngineHost.PrefsPath = Path.Combine(dir, "prefs.txt");
+		EngineHost.FrameTime = 0.02f;
+		EngineHost.RethrowExceptions = true;
+		EngineHost.LogWriter = Console.Error;
+		GameController.Mode = PlayerMode.AI;
+		LevelManager.Instance.ActiveIndex = -1;
+		MonsterBallInit.Difficulty = AIDifficulty.Easy;
+		BuildScene();
+	}
+
+	public void Dispose()
+	{
+		EngineHost.RethrowExceptions = false;
+		EngineHost.Reset();
+		EngineHost.LogWriter = Console.Out;
+		Directory.SetCurrentDirectory(oldDir);
+		Directory.Delete(dir, true);
+	}
+
+	// ---- the scene ----
+
+	private static GameObject Prefab(string name, params Type[] components)
+	{
+		GameObject prefab = EngineHost.CreatePrefab(name);
+		foreach (Type t in components)
+		{
+			prefab.AddComponent(t);
+		}
+		return prefab;
+	}
+
+	private static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.parent = parent.transform;
+		foreach (Type t in components)
+		{
+			child.AddComponent(t);
+		}
+		return child;
+	}
+
+	private GameObject BallPrefab(string name)
+	{
+		GameObject ball = Prefab(name, typeof(SphereCollider), typeof(Animation), typeof(BallView));
+		Animation anim = ball.animation;
+		foreach (string clip in new string[] { "takeoff", "fly", "land", "eat_takeoff", "eat_fly", "eat_fly_failed", "eat_land", "eat_land_failed", "merge_takeoff", "merge_fly", "merge_land", "eat_attacker", "idle" })
+		{
+			AnimationClip c = new AnimationClip();
+			c.length = 0.3f;
+			anim.AddClip(c, clip);
+		}
+		BallView bv = ball.GetComponent(typeof(BallView)) as BallView;
+		bv.explosion = Prefab("explosion");
+		bv.fight = Prefab("fight");
+		bv.sickness = Prefab("sickness", typeof(SicknessFX));
+		return ball;
+	}
+
+	private void BuildScene()
+	{
+		GameObject common = new GameObject("Common");
+		common.AddComponent(typeof(UnityEvents));
+		common.AddComponent(typeof(AudioSource));
+		common.AddComponent(typeof(Sounds));
+		common.AddComponent(typeof(AlignManager));
+
+		GameObject cam = new GameObject("Main Camera");
+		cam.tag = "MainCamera";
+		camera = cam.AddComponent(typeof(Camera)) as Camera;
+		camera.orthographic = true;
+		camera.orthographicSize = 30f;
+		cam.transform.position = new Vector3(20f, 100f, -16f);
+		cam.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+		cam.AddComponent(typeof(CameraManager));
+		cam.AddComponent(typeof(CameraControl));
+
+		new GameObject("Terrain").AddComponent(typeof(Terrain));
+		new GameObject("TileContainer");
+
+		GameObject tile = Prefab("tile", typeof(GridTile), typeof(GridTileDescriptor), typeof(GridTileTextureRenderer));
+		GridTileDescriptor descriptor = tile.GetComponent(typeof(GridTileDescriptor)) as GridTileDescriptor;
+		descriptor.points = new Vector3[] { new Vector3(1, 0, 0), new Vector3(0.5f, 0, 0.866f), new Vector3(-0.5f, 0, 0.866f), new Vector3(-1, 0, 0), new Vector3(-0.5f, 0, -0.866f), new Vector3(0.5f, 0, -0.866f) };
+		GridTile gridTile = tile.GetComponent(typeof(GridTile)) as GridTile;
+		gridTile.tileDescriptor = descriptor;
+		gridTile.states = new GridTileState[] { Child(tile, "normal", typeof(GridTileState)).GetComponent(typeof(GridTileState)) as GridTileState };
+		(tile.GetComponent(typeof(GridTileTextureRenderer)) as GridTileTextureRenderer).tilePrefab = Prefab("tileMesh");
+
+		GameObject gridObject = new GameObject("grid");
+		Grid grid = gridObject.AddComponent(typeof(Grid)) as Grid;
+		grid.tilePrefab = tile;
+		grid.scale = 3f;
+		gridObject.AddComponent(typeof(HexGridLayout));
+		GridView gridView = gridObject.AddComponent(typeof(GridView)) as GridView;
+		gridView.typePrefabs = new GameObject[12];
+		for (int i = 1; i < gridView.typePrefabs.Length; i++)
+		{
+			gridView.typePrefabs[i] = Prefab("tileType" + i);
+		}
+		GameObject tank = gridView.typePrefabs[(int)TileType.Bazooka];
+		tank.AddComponent(typeof(Animation));
+		BazookaView bazooka = tank.AddComponent(typeof(BazookaView)) as BazookaView;
+		bazooka.fire = Child(tank, "fire").transform;
+		bazooka.misslePrefab = Prefab("missile", typeof(Missile));
+
+		GameObject menu = new GameObject("GameMenu");
+		GameObject turns = Child(menu, "turns");
+		TurnDisplay turnDisplay = turns.AddComponent(typeof(TurnDisplay)) as TurnDisplay;
+		turnDisplay.redTurn = Child(turns, "redTurn", typeof(Renderer));
+		turnDisplay.greenTurn = Child(turns, "greenTurn", typeof(Renderer));
+		turnDisplay.redName = Child(turns, "redName", typeof(Renderer));
+		turnDisplay.greenName = Child(turns, "greenName", typeof(Renderer));
+		GameObject text = Prefab("yourTurn", typeof(Renderer), typeof(TextMesh));
+		text.renderer.sharedMaterial = new Material();
+		FloatingText floating = text.AddComponent(typeof(FloatingText)) as FloatingText;
+		floating.textMesh = text.GetComponent(typeof(TextMesh)) as TextMesh;
+		GameMenu gameMenu = menu.AddComponent(typeof(GameMenu)) as GameMenu;
+		gameMenu.turnDisplay = turnDisplay;
+		gameMenu.yourTurnTextPrefab = text;
+		gameMenu.gameTextPosition = menu.transform;
+		gameMenu.waiting = Child(menu, "waiting");
+		gameMenu.player1Name = Child(menu, "player1", typeof(TextMesh)).GetComponent(typeof(TextMesh)) as TextMesh;
+		gameMenu.player2Name = Child(menu, "player2", typeof(TextMesh)).GetComponent(typeof(TextMesh)) as TextMesh;
+		gameMenu.tutorialHeader = Child(menu, "header", typeof(TextMesh)).GetComponent(typeof(TextMesh)) as TextMesh;
+		gameMenu.tutorialText = Child(menu, "text", typeof(TextMesh)).GetComponent(typeof(TextMesh)) as TextMesh;
+		new GameObject("Tutorial").AddComponent(typeof(TutorialManager));
+
+		GameObject game = new GameObject("Game");
+		view = game.AddComponent(typeof(BallsGameView)) as BallsGameView;
+		view.greenBallPrefab = BallPrefab("greenBall");
+		view.redBallPrefab = BallPrefab("redBall");
+		view.whiteBallPrefab = BallPrefab("whiteBall");
+		controller = game.AddComponent(typeof(GameController)) as GameController;
+		EngineHost.Step();
+	}
+
+	// ---- playing ----
+
+	private MBModel Model
+	{
+		get { return Combat.Model as MBModel; }
+	}
+
+	private static Player Current
+	{
+		get { return Combat.TurnController.GetCurrentPlayer(); }
+	}
+
+	// steps frames (giving the computer's thread time) until the condition holds, the game time lasting at most seconds
+	private static bool RunUntil(Func<bool> condition, float seconds)
+	{
+		for (int i = 0; i * EngineHost.FrameTime < seconds; i++)
+		{
+			if (condition())
+			{
+				return true;
+			}
+			EngineHost.Step();
+			if (i % 50 == 0)
+			{
+				Thread.Sleep(1);
+			}
+		}
+		return condition();
+	}
+
+	// waits for the human's turn with every animation over
+	private void WaitForPlayer()
+	{
+		Assert.True(RunUntil(() => Current == GameController.RealPlayer || Combat.State != CombatState.Game, 120f), "the computer did not answer");
+		EngineHost.RunFor(8f);
+	}
+
+	private void Click(Vector3 world)
+	{
+		Transform t = camera.transform;
+		Vector3 d = world - t.position;
+		float x = Vector3.Dot(d, t.right) / (camera.orthographicSize * camera.aspect);
+		float y = Vector3.Dot(d, t.up) / camera.orthographicSize;
+		EngineHost.SetMousePosition((x + 1f) / 2f * Screen.width, (y + 1f) / 2f * Screen.height);
+		EngineHost.PressMouseButton(0);
+		EngineHost.Step();
+		EngineHost.ReleaseMouseButton(0);
+		EngineHost.Step();
+	}
+
+	private void ClickTile(int tileId)
+	{
+		Grid grid = GameObject.Find("grid").GetComponent(typeof(Grid)) as Grid;
+		Click(grid.GetTile(tileId).GetWorldCenter());
+	}
+
+	private string Board()
+	{
+		string board = "";
+		foreach (MonsterBallUnit unit in Model.Units)
+		{
+			board += unit.Id + ":" + unit.TileId + ":" + unit.Life + ":" + unit.Mode + " ";
+		}
+		return board + Combat.TurnController.Turn;
+	}
+
+	// every live ball is shown on its tile by a BallView of its unit
+	private void AssertBoardShown()
+	{
+		Grid grid = GameObject.Find("grid").GetComponent(typeof(Grid)) as Grid;
+		foreach (MonsterBallUnit unit in Model.GetAlifeUnits())
+		{
+			GameObject shown = grid.GetTile(unit.TileId).GetPosedObject();
+			Assert.True(shown != null, "no ball on tile " + unit.TileId);
+			Assert.Equal(unit.Id, (shown.GetComponent(typeof(BallView)) as BallView).Unit.Id);
+		}
+	}
+
+	private MonsterBallUnit PlayerBall()
+	{
+		foreach (MonsterBallUnit unit in Model.GetAlifeUnitsForPlayer(GameController.RealPlayer))
+		{
+			if (unit.TileId != -1)
+			{
+				return unit;
+			}
+		}
+		return null;
+	}
+
+	private TileModel FreeNeighbour(MonsterBallUnit unit)
+	{
+		foreach (MBTileModel tile in Model.Grid.GetTile(unit.TileId).GetNeighbours())
+		{
+			if (tile.IsEmpty() && tile.Type == TileType.Normal)
+			{
+				return tile;
+			}
+		}
+		return null;
+	}
+
+	private void StartGame()
+	{
+		controller.StartGame();
+		WaitForPlayer();
+	}
+
+	// ---- tests ----
+
+	[Fact]
+	public void GameAgainstTheComputerEndsOnTheGameOverScreen()
+	{
+		StartGame();
+		Assert.Equal(8, Model.Grid.M);
+		AssertBoardShown();
+
+		MonsterBallUnit ball = PlayerBall();
+		TileModel target = FreeNeighbour(ball);
+		ClickTile(ball.TileId);
+		ClickTile(target.Id);
+		Assert.Equal(target.Id, ball.TileId);
+		Assert.Equal(GameController.AIPlayer, Current);
+
+		WaitForPlayer();
+		Assert.Equal(GameController.RealPlayer, Current);
+		Assert.True(GameObject.Find("greenTurn").renderer.enabled && !GameObject.Find("redTurn").renderer.enabled);
+
+		// from now on the player passes; the computer plays until the game is over
+		for (int turn = 0; turn < 200 && Combat.State == CombatState.Game; turn++)
+		{
+			GameObject.Find("Game").SendMessage("NextTurn", false);
+			WaitForPlayer();
+		}
+		Assert.NotEqual(CombatState.Game, Combat.State);
+		EngineHost.RunFor(5f);
+		foreach (string f in new string[] { "pendingAnimations", "busy", "events" }) Console.Error.WriteLine("DEBUG " + f + "=" + typeof(BallsGameView).GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view) + " " + Combat.State);
+		foreach (object[] e in (ArrayList)typeof(BallsGameView).GetField("events", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view)) Console.Error.WriteLine("DEBUG ev " + e[1]);
+		Assert.Equal("green", GameOverScreen.firstPlayer.Tag);
+		Assert.Equal("red", GameOverScreen.secondPlayer.Tag);
+		Assert.Equal(Combat.State == CombatState.Draw, GameOverScreen.draw);
+		Assert.Equal("Random", GameOverScreen.levelName);
+		if (!GameOverScreen.draw)
+		{
+			Assert.Equal("red", GameOverScreen.winPlayer.Tag);
+		}
+		AssertBoardShown();
+	}
+
+	[Fact]
+	public void ClickOnTheSelectedBallsOwnTileIsRefused()
+	{
+		StartGame();
+		MonsterBallUnit ball = PlayerBall();
+		string before = Board();
+		ClickTile(ball.TileId);
+		ClickTile(ball.TileId);
+		Assert.Equal(before, Board());
+		Assert.Equal(GameController.RealPlayer, Current);
+
+		// the ball is no longer selected: a click on a free tile selects nothing and moves nothing
+		ClickTile(FreeNeighbour(ball).Id);
+		Assert.Equal(before, Board());
+	}
+
+	[Fact]
+	public void IllegalMoveIsRefusedWithNoBoardChange()
+	{
+		StartGame();
+		MonsterBallUnit ball = PlayerBall();
+		TileModel far = null;
+		foreach (MBTileModel tile in Model.Grid.Tiles)
+		{
+			if (tile.IsEmpty() && tile.Distance(Model.Grid.GetTile(ball.TileId)) > 4)
+			{
+				far = tile;
+			}
+		}
+		string before = Board();
+		ClickTile(ball.TileId);
+		ClickTile(far.Id);
+		EngineHost.RunFor(3f);
+		Assert.Equal(before, Board());
+		Assert.Equal(GameController.RealPlayer, Current);
+	}
+
+	[Fact]
+	public void InterruptedGameResumesOnTheSameBoardAndTurn()
+	{
+		StartGame();
+		MonsterBallUnit ball = PlayerBall();
+		ClickTile(ball.TileId);
+		ClickTile(FreeNeighbour(ball).Id);
+		WaitForPlayer();
+		string board = Board();
+		Assert.NotEqual("", PlayerPrefs.GetString("saveSlot1", ""));
+
+		GameController.PhoneCall();
+		Assert.Equal(1, PlayerPrefs.GetInt("phoneCalled", 0));
+
+		// the next start: GUIInstantiator reads the last slot, GameMenu starts the game
+		GameObject.Find("Game").SendMessage("EndGame");
+		EngineHost.Step();
+		System.Xml.XmlDocument saved = new System.Xml.XmlDocument();
+		saved.LoadXml(PlayerPrefs.GetString("saveSlot1", ""));
+		GameController.SavedGameDoc = saved;
+		GameController.Mode = PlayerMode.Hotseat;
+		controller.StartGame();
+		EngineHost.Step();
+
+		Assert.True(GameController.gameLoaded);
+		Assert.Equal(PlayerMode.AI, GameController.Mode);
+		Assert.Equal(board, Board());
+		Assert.Equal(0, PlayerPrefs.GetInt("phoneCalled", 1));
+		AssertBoardShown();
+	}
+
+	[Fact]
+	public void ReplayPlaysBackTheLoggedGame()
+	{
+		StartGame();
+		Combat.LogReplay = true;
+		Combat.LogStart();
+		MonsterBallUnit ball = PlayerBall();
+		int ballId = ball.Id;
+		TileModel target = FreeNeighbour(ball);
+		ClickTile(ball.TileId);
+		ClickTile(target.Id);
+		WaitForPlayer();
+		int finalTile = Model.GetUnit(ballId).TileId;
+		GameObject.Find("Game").SendMessage("EndGame");
+		EngineHost.Step();
+		Assert.True(File.Exists("replay.xml"));
+
+		GameController.Mode = PlayerMode.Replay;
+		controller.StartGame();
+		EngineHost.RunFor(20f);
+		Assert.Equal(finalTile, Model.GetUnit(ballId).TileId);
+		GameObject shown = (GameObject.Find("grid").GetComponent(typeof(Grid)) as Grid).GetTile(finalTile).GetPosedObject();
+		Assert.Equal(ballId, (shown.GetComponent(typeof(BallView)) as BallView).Unit.Id);
+	}
+}
