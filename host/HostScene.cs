@@ -8,8 +8,8 @@ using MonsterBallModel;
 public static class HostScene
 {
 	// the point the game view's camera looks down on, and the GUI screens, far from the board
-	public static readonly Vector3 BoardCentre = new Vector3(6.5f, 0f, -5.5f);
-	public static readonly float CameraHeight = 30f;
+	private static readonly Vector3 BoardCentre = new Vector3(6.5f, 0f, -5.5f);
+	private static readonly float CameraHeight = 30f;
 	private static readonly Vector3 ScreensPosition = new Vector3(0f, 1000f, 0f);
 
 	private static List<GameObject> sceneObjects = new List<GameObject>();
@@ -121,6 +121,7 @@ public static class HostScene
 		AddScreen(set, GUIScreens.ExpiredMenu, 0);
 		BuildGameMenu(AddScreen(set, GUIScreens.GameMenu, 1));
 		BuildGameOverMenu(AddScreen(set, GUIScreens.GameOverMenu, 2));
+		BuildMainMenu(AddScreen(set, GUIScreens.MainMenu, 3));
 		return set;
 	}
 
@@ -179,6 +180,19 @@ public static class HostScene
 		Text(Part("Level", popup), "achievement level");
 		popup.AddComponent(typeof(AchievementPopup));
 		menu.achievementPopupPrefab = popup;
+	}
+
+	// MainMenu's public fields (MainMenu.cs:6-17): where the tutorial ends; it also asks the news server
+	private static void BuildMainMenu(GameObject screen)
+	{
+		MainMenu menu = screen.AddComponent(typeof(MainMenu)) as MainMenu;
+		menu.quitButton = Shown(Part("quitButton", screen));
+		menu.buyFullButton = Shown(Part("buyFullButton", screen));
+		menu.versionText = Text(Part("versionText", screen), "version").transform;
+		menu.popupPanel = Shown(Part("popupPanel", screen));
+		(menu.popupPanel.AddComponent(typeof(GUIButton)) as GUIButton).currentScreen = GUIScreens.MainMenu;
+		menu.popupPanel.AddComponent(typeof(URLClickButton));
+		menu.newsText = Text(Part("newsText", menu.popupPanel), "news");
 	}
 
 	// GameOverScreen's public fields (GameOverScreen.cs:15-37)

@@ -68,10 +68,12 @@ public class HostSession
 	{
 		EngineHost.Reset();
 		EngineHost.LogWriter = output;
+		GUIController.DestroyInstance();
 		HostScene.Build();
 		RunUntil(ScreenReady, 10f);
 		ShowScreen();
 		ResumeSavedGame();
+		ShowBoard();
 		output.WriteLine("Type help for the commands.");
 	}
 
@@ -104,7 +106,7 @@ public class HostSession
 				default: output.WriteLine("Unknown command: " + words[0] + " (type help)"); break;
 			}
 		}
-		catch (FormatException)
+		catch (Exception e) when (e is FormatException || e is OverflowException)
 		{
 			output.WriteLine("Bad number in: " + line);
 		}
@@ -135,7 +137,7 @@ public class HostSession
 				default: level = Convert.ToInt32(words[i]); break;
 			}
 		}
-		if (level >= LevelManager.Instance.Levels.Count)
+		if (level < -1 || level >= LevelManager.Instance.Levels.Count)
 		{
 			output.WriteLine("No level " + level + " (type levels)");
 			return;
@@ -145,7 +147,14 @@ public class HostSession
 			case "ai": GameController.Mode = PlayerMode.AI; break;
 			case "hotseat": GameController.Mode = PlayerMode.Hotseat; break;
 			case "tutorial": GameController.Mode = PlayerMode.Tutorial; break;
-			case "replay": GameController.Mode = PlayerMode.Replay; break;
+			case "replay":
+				if (!File.Exists("replay.xml"))
+				{
+					output.WriteLine("No replay.xml in " + Directory.GetCurrentDirectory());
+					return;
+				}
+				GameController.Mode = PlayerMode.Replay;
+				break;
 			default: output.WriteLine("Unknown game: " + mode + " (type help)"); return;
 		}
 		LevelManager.Instance.ActiveIndex = level;
@@ -242,14 +251,15 @@ public class HostSession
 			return;
 		}
 		Settle();
-		GameObject ball = tile.GetPosedObject();
-		Vector3 target = ball != null ? ball.transform.position : tile.GetWorldCenter();
-		if (!ClickAt(Camera.main, target))
+		Vector3 target;
+		if (!Aim(grid, tile, out target) || !ClickAt(Camera.main, target))
 		{
-			output.WriteLine("Tile " + tileModel.Id + " is off the screen.");
+			output.WriteLine("Tile " + tileModel.Id + " cannot be clicked from here (off the screen or behind a ball).");
 			return;
 		}
 		RunFor(0.1f);
+		RunUntil(() => Shown(false), SettleTime);
+		ShowBoard();
 		Settle();
 	}
 
@@ -268,7 +278,56 @@ public class HostSession
 			return;
 		}
 		RunFor(0.1f);
+		RunUntil(() => Shown(false), SettleTime);
+		ShowBoard();
 		Settle();
+	}
+
+	// a point the camera sees on this tile, as the view picks it (BallsGameView.PickTile): the tile's ball, its
+	// centre, or a point near its rim when a big ball on a next tile stands in the way
+	private static bool Aim(Grid grid, GridTile tile, out Vector3 target)
+	{
+		Vector3 centre = tile.GetWorldCenter();
+		GameObject ball = tile.GetPosedObject();
+		ArrayList points = new ArrayList();
+		points.Add(ball != null ? ball.transform.position : centre);
+		for (int k = 0; k < 24; k++)
+		{
+			float a = k * 30f * Mathf.Deg2Rad;
+			float r = (k < 12 ? 0.5f : 0.8f) * grid.scale;
+			points.Add(centre + new Vector3(Mathf.Cos(a) * r, 0f, Mathf.Sin(a) * r));
+		}
+		Camera cam = Camera.main;
+		foreach (Vector3 p in points)
+		{
+			target = p;
+			Vector3 screen = ToScreen(cam, p);
+			if (screen.z <= 0f)
+			{
+				continue;
+			}
+			Ray ray = cam.ScreenPointToRay(screen);
+			RaycastHit hit;
+			GridTile seen = null;
+			if (Physics.Raycast(ray, out hit, Mathf.Infinity))
+			{
+				seen = grid.GetObjectTile(hit.collider.gameObject);
+				if (seen == null)
+				{
+					seen = grid.GetTileAtPoint(hit.point);
+				}
+			}
+			else if (ray.direction.y != 0f)
+			{
+				seen = grid.GetTileAtPoint(ray.GetPoint((grid.transform.position.y - ray.origin.y) / ray.direction.y));
+			}
+			if (seen == tile)
+			{
+				return true;
+			}
+		}
+		target = centre;
+		return false;
 	}
 
 	private bool ClickAt(Camera cam, Vector3 world)
@@ -354,6 +413,12 @@ public class HostSession
 	// or the game is over and its screen is up
 	private static bool Settled()
 	{
+		return Shown(true);
+	}
+
+	// the view has shown every result so far (and, forPlayer, the computer has played too)
+	private static bool Shown(bool forPlayer)
+	{
 		if (!ScreenReady())
 		{
 			return false;
@@ -375,7 +440,7 @@ public class HostSession
 		{
 			return false;
 		}
-		return GameController.Mode != PlayerMode.AI || Combat.TurnController.GetCurrentPlayer() != GameController.AIPlayer;
+		return !forPlayer || GameController.Mode != PlayerMode.AI || Combat.TurnController.GetCurrentPlayer() != GameController.AIPlayer;
 	}
 
 	// BallsGameView's own test of whether it waits for input (it is not public: read it as the engine would)
@@ -541,7 +606,12 @@ public class HostSession
 		}
 		StringBuilder text = new StringBuilder();
 		Player current = Combat.TurnController.GetCurrentPlayer();
-		text.Append("Board " + rows + "x" + columns + ", " + (current == null ? "no one" : Name(current) + " to play, AP " + current.AP) + "\n");
+		string turn = current == null ? "no one to play" : Name(current) + " to play, AP " + current.AP;
+		if (Combat.State == CombatState.Finished || Combat.State == CombatState.Draw)
+		{
+			turn = "game over";
+		}
+		text.Append("Board " + rows + "x" + columns + ", " + turn + "\n");
 		text.Append("     ");
 		for (int j = 0; j < columns; j++)
 		{

@@ -61,7 +61,7 @@ public class BallsGameView : MonoBehaviour
 		{
 			if (!unit.IsDead() && unit.TileId != -1)
 			{
-				AddBall(unit);
+				AddBall(unit, grid.GetTile(unit.TileId));
 			}
 		}
 		started = true;
@@ -89,7 +89,7 @@ public class BallsGameView : MonoBehaviour
 		}
 	}
 
-	private GameObject AddBall(MonsterBallUnit unit)
+	private void AddBall(MonsterBallUnit unit, GridTile tile)
 	{
 		GameObject prefab = greenBallPrefab;
 		if (unit.Mode == MonsterBallUnitMode.White)
@@ -100,7 +100,6 @@ public class BallsGameView : MonoBehaviour
 		{
 			prefab = redBallPrefab;
 		}
-		GridTile tile = grid.GetTile(unit.TileId);
 		GameObject ball = Instantiate(prefab, tile.GetObjectPosition(), Quaternion.identity) as GameObject;
 		ball.name = unit.Name;
 		BallView view = ball.GetComponent(typeof(BallView)) as BallView;
@@ -110,7 +109,6 @@ public class BallsGameView : MonoBehaviour
 		balls[unit.Id] = ball;
 		view.UpdateView();
 		view.UpdateMode();
-		return ball;
 	}
 
 	private BallView GetView(MonsterBallUnit unit)
@@ -184,7 +182,7 @@ public class BallsGameView : MonoBehaviour
 			{
 				if (!unit.IsDead() && unit.TileId != -1)
 				{
-					AddBall(unit);
+					AddBall(unit, grid.GetTile(unit.TileId));
 				}
 				continue;
 			}
@@ -231,7 +229,6 @@ public class BallsGameView : MonoBehaviour
 
 	public void AnimationDone(float delay)
 	{
-		Console.Error.WriteLine("DBG AnimationDone pending=" + pendingAnimations + " t=" + Time.time);
 		pendingAnimations--;
 		if (pendingAnimations <= 0)
 		{
@@ -254,7 +251,6 @@ public class BallsGameView : MonoBehaviour
 			object[] entry = events[0] as object[];
 			events.RemoveAt(0);
 			PlayEvent(entry[0] as IAction, entry[1]);
-			Console.Error.WriteLine("DBG played " + entry[1] + " pending=" + pendingAnimations + " t=" + Time.time);
 			if (pendingAnimations > 0)
 			{
 				return;
@@ -304,7 +300,7 @@ public class BallsGameView : MonoBehaviour
 				if (move.MovePoints != null)
 				{
 					MovePoint last = move.MovePoints[move.MovePoints.Count - 1] as MovePoint;
-					grid.GetTile(last.TileId).PoseObject(view.gameObject);
+					PoseInPlace(grid.GetTile(last.TileId), view.gameObject);
 				}
 			}
 		}
@@ -353,7 +349,7 @@ public class BallsGameView : MonoBehaviour
 			if (view != null)
 			{
 				view.AnimateCatapult(catapult);
-				grid.GetTile(catapult.TileId).PoseObject(view.gameObject);
+				PoseInPlace(grid.GetTile(catapult.TileId), view.gameObject);
 			}
 		}
 		else if (ev is UnitSplittedEvent)
@@ -363,15 +359,15 @@ public class BallsGameView : MonoBehaviour
 			if (view != null)
 			{
 				GridTile tile = split.AfterMerge ? grid.GetObjectTile(view.gameObject) : grid.GetTile(split.SplitTileId);
-				GameObject newBall = AddBall(split.NewUnit);
-				tile.PoseObject(newBall);
+				AddBall(split.NewUnit, tile);
 				Animate(view);
 				view.AnimateScaleDown(split.Size);
 			}
 		}
 		else if (ev is BallAddedEvent)
 		{
-			AddBall((ev as BallAddedEvent).Unit);
+			MonsterBallUnit white = (ev as BallAddedEvent).Unit;
+			AddBall(white, grid.GetTile(white.TileId));
 		}
 		else if (ev is SicknessEvent)
 		{
@@ -399,7 +395,8 @@ public class BallsGameView : MonoBehaviour
 		}
 		else if (ev is SecretRevealEvent)
 		{
-			gridView.UpdateTileObject((ev as SecretRevealEvent).Tile);
+			SecretRevealEvent reveal = ev as SecretRevealEvent;
+			gridView.UpdateTileObjectToSpecified(reveal.Tile, reveal.Type);
 		}
 		else if (ev is FortressTileEvent)
 		{
@@ -429,6 +426,14 @@ public class BallsGameView : MonoBehaviour
 		{
 			Sounds.Instance.PlayTileRefuse();
 		}
+	}
+
+	// the ball belongs to the tile from now on, but stays where it is until its animation takes it there
+	private void PoseInPlace(GridTile tile, GameObject ball)
+	{
+		Vector3 position = ball.transform.position;
+		tile.PoseObject(ball);
+		ball.transform.position = position;
 	}
 
 	private void UpdateMode(MonsterBallUnit unit)

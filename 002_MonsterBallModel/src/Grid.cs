@@ -22,11 +22,6 @@ public class Grid : MonoBehaviour
 		get { return model; }
 	}
 
-	public GridTile[] Tiles
-	{
-		get { return tiles; }
-	}
-
 	public void CreateGrid(GridModel model)
 	{
 		ClearGrid();
@@ -48,8 +43,18 @@ public class Grid : MonoBehaviour
 		}
 	}
 
+	// destroys the tiles, their tile objects and the tile meshes in "TileContainer"
 	public void ClearGrid()
 	{
+		if (tiles.Length > 0)
+		{
+			ClearGroupStates();
+			Transform container = GameObject.Find("TileContainer").transform;
+			for (int i = 0; i < container.childCount; i++)
+			{
+				Destroy(container.GetChild(i).gameObject);
+			}
+		}
 		foreach (GridTile tile in tiles)
 		{
 			if (tile != null)

@@ -70,7 +70,7 @@ public class LevelManager
 
 	public void NextIndex()
 	{
-		activeIndex = (activeIndex + 1) % levels.Count;
+		activeIndex = levels.Count == 0 ? -1 : (activeIndex + 1) % levels.Count;
 	}
 
 	public bool HasLevel(string name)

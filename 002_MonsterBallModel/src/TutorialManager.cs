@@ -138,6 +138,7 @@ public class TutorialManager : MonoBehaviour
 	public void Check () 
 	{
 		TurnFinished();
+		if(Combat.TurnController.GetCurrentPlayer() == players[1]) Combat.TurnController.FinishPlayerTurn(true);
 	}
 	
 	public void TurnFinished() 

@@ -6,7 +6,6 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f;
 		public float maxVolume = 1f;
-		public bool loop;
 		private bool playing;
 
 		public bool isPlaying { get { return playing; } }

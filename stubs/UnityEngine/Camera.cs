@@ -51,7 +51,7 @@ namespace UnityEngine
 			Vector3 o = Offset(position);
 			if (orthographic)
 			{
-				return new Ray(transform.TransformPoint(new Vector3(o.x, o.y, nearClipPlane)), transform.forward);
+				return new Ray(transform.position + transform.rotation * new Vector3(o.x, o.y, nearClipPlane), transform.forward);
 			}
 			Vector3 dir = transform.rotation * o;
 			return new Ray(transform.position + dir * nearClipPlane, dir);

@@ -74,6 +74,7 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			Event.current = null;
+			GUI.Reset();
 			Screen.SetResolution(1024, 768, false);
 			Application.loadedLevelName = "";
 			QuitRequested = false;
@@ -391,12 +392,6 @@ namespace UnityEngine
 				StartCoroutine(mb, routine);
 			}
 			return true;
-		}
-
-		internal static object CallForResult(MonoBehaviour mb, string name, object value)
-		{
-			MethodInfo m = Pick(mb, name, value);
-			return m == null ? null : Invoke(mb, m, value);
 		}
 
 		private static object Invoke(MonoBehaviour mb, MethodInfo m, object value)

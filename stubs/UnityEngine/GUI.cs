@@ -16,11 +16,6 @@ namespace UnityEngine
 			focused = name;
 		}
 
-		public static string GetNameOfFocusedControl()
-		{
-			return focused;
-		}
-
 		// the focused field takes the typed characters (up to maxLength) and Backspace of the current KeyDown event
 		public static string TextField(Rect position, string text, int maxLength)
 		{
@@ -39,6 +34,12 @@ namespace UnityEngine
 				}
 			}
 			return text;
+		}
+
+		internal static void Reset()
+		{
+			nextName = "";
+			focused = "";
 		}
 
 		public static void Label(Rect position, string text)

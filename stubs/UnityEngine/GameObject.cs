@@ -217,19 +217,14 @@ namespace UnityEngine
 
 		public Component[] GetComponentsInChildren(Type type)
 		{
-			return GetComponentsInChildren(type, false);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
 			List<Component> found = new List<Component>();
-			CollectInChildren(type, includeInactive, found);
+			CollectInChildren(type, found);
 			return found.ToArray();
 		}
 
-		private void CollectInChildren(Type type, bool includeInactive, List<Component> found)
+		private void CollectInChildren(Type type, List<Component> found)
 		{
-			if (active || includeInactive)
+			if (active)
 			{
 				foreach (Component c in components)
 				{
@@ -241,7 +236,7 @@ namespace UnityEngine
 			}
 			for (int i = 0; i < transform.childCount; i++)
 			{
-				transform.GetChild(i).gameObject.CollectInChildren(type, includeInactive, found);
+				transform.GetChild(i).gameObject.CollectInChildren(type, found);
 			}
 		}
 
@@ -283,19 +278,6 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
-			}
-		}
-
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = Deliver(methodName, value);
-			for (int i = 0; i < transform.childCount; i++)
-			{
-				transform.GetChild(i).gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver! (" + name + ")");
 			}
 		}
 

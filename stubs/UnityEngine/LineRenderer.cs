@@ -4,8 +4,8 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		private Vector3[] points = new Vector3[0];
-		public float startWidth;
-		public float endWidth;
+		private float startWidth;
+		private float endWidth;
 
 		public void SetWidth(float start, float end)
 		{
@@ -21,11 +21,6 @@ namespace UnityEngine
 		public void SetPosition(int index, Vector3 position)
 		{
 			points[index] = position;
-		}
-
-		public Vector3 GetPosition(int index)
-		{
-			return points[index];
 		}
 	}
 }

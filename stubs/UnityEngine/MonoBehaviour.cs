@@ -13,25 +13,9 @@ namespace UnityEngine
 			return EngineHost.StartCoroutine(this, routine);
 		}
 
-		public Coroutine StartCoroutine(string methodName)
-		{
-			return StartCoroutine(methodName, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			IEnumerator routine = EngineHost.CallForResult(this, methodName, value) as IEnumerator;
-			return routine == null ? null : StartCoroutine(routine);
-		}
-
 		public void StopAllCoroutines()
 		{
 			EngineHost.StopCoroutines(this);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 	}
 }

@@ -66,23 +66,6 @@ namespace UnityEngine
 		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value); }
 
-		public static bool HasKey(string key)
-		{
-			return Values().ContainsKey(key);
-		}
-
-		public static void DeleteKey(string key)
-		{
-			Values().Remove(key);
-			Save();
-		}
-
-		public static void DeleteAll()
-		{
-			Values().Clear();
-			Save();
-		}
-
 		private static void Set(string key, object value)
 		{
 			Values()[key] = value;
@@ -123,7 +106,7 @@ namespace UnityEngine
 			return values;
 		}
 
-		public static void Save()
+		private static void Save()
 		{
 			StringBuilder sb = new StringBuilder();
 			foreach (KeyValuePair<string, object> pair in Values())

@@ -12,8 +12,6 @@ namespace UnityEngine
 			set { currentSeed = value; rng = new System.Random(value); }
 		}
 
-		public static float value { get { return (float)rng.NextDouble(); } }
-
 		// min and max inclusive
 		public static float Range(float min, float max)
 		{

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public static float time { get { return (float)now; } }
 		public static float deltaTime { get { return delta; } }
 		public static float realtimeSinceStartup { get { return (float)realNow; } }
-		public static int frameCount { get { return frames; } }
 		public static float timeScale { get { return scale; } set { scale = value; } }
 
 		internal static void Reset()

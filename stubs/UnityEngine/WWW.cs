@@ -10,13 +10,11 @@ namespace UnityEngine
 	{
 		private static readonly HttpClient client = new HttpClient() { Timeout = TimeSpan.FromSeconds(10) };
 
-		private readonly string requestUrl;
 		private string body;
 		private string failure;
 
 		public WWW(string url)
 		{
-			requestUrl = url;
 			try
 			{
 				UriBuilder target = new UriBuilder(url);
@@ -48,7 +46,6 @@ namespace UnityEngine
 			}
 		}
 
-		public string url { get { return requestUrl; } }
 		public bool isDone { get { return true; } }
 		public string data { get { return body; } }
 		public string text { get { return body; } }

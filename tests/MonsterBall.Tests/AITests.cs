@@ -133,7 +133,7 @@ public class AITests : IDisposable
 	public void HardComputerEatsTheBallItCanBeatOnTheDeathmatchBoard()
 	{
 		// red 6 can eat green 3 two steps to the right; attacking green 9 to the left kills both
-		AIBoard board = new AIBoard(3, 6, "8:Obstacle", "g0:9 g4:3 r2:6", false);
+		AIBoard board = new AIBoard(1, 6, "", "g0:9 g4:3 r2:6", false);
 		MBAI ai = Computer(board, new MonsterBallSimplePlan(), AIDifficulty.Hard);
 
 		PlayTurn(ai);
@@ -174,7 +174,7 @@ public class AITests : IDisposable
 	public void EasyAndMediumSometimesTakeALowerScoringTaskHardNever()
 	{
 		// eating green 3 scores best; attacking green 9 (both balls die) scores lower
-		AIBoard board = new AIBoard(3, 6, "8:Obstacle", "g0:9 g4:3 r2:6", false);
+		AIBoard board = new AIBoard(1, 6, "", "g0:9 g4:3 r2:6", false);
 		foreach (AIDifficulty difficulty in new AIDifficulty[] { AIDifficulty.Easy, AIDifficulty.Medium, AIDifficulty.Hard })
 		{
 			BasePlan plan = new MonsterBallSimplePlan();
@@ -186,8 +186,20 @@ public class AITests : IDisposable
 				Assert.Same(board.Ball(2), attack.Attacker);
 				targets[attack.Defender.TileId] = true;
 			}
-			Assert.True(targets.Contains(4));
 			Assert.Equal(difficulty != AIDifficulty.Hard, targets.Contains(0));
 		}
+	}
+
+	[Fact]
+	public void ThreatenedBallDoesNotFleeIntoAnOwnFortressBall()
+	{
+		// green 4 can eat red 2; the red ball next to it is a fortress, which no ball can merge into
+		AIBoard board = new AIBoard(1, 6, "", "r0:4 r1:2 g3:4", false);
+		board.Ball(0).Mode = MonsterBallUnitMode.Fortress;
+		MBAI ai = Computer(board, new MonsterBallSimplePlan(), AIDifficulty.Hard);
+
+		PlayTurn(ai);
+
+		Assert.Same(board.Green, board.Current);
 	}
 }

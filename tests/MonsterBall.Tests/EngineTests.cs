@@ -193,14 +193,14 @@ public class EngineTests : IDisposable, IMessageSubscriber
 		EmptyBoard();
 		MonsterBallUnit ball = Ball(Me, 0, 0, 3);
 		Ball(Enemy, 7, 7, 3);
-		Tile(1, 0).Type = TileType.Obstacle;
+		Tile(0, 1).Type = TileType.Obstacle;
 		Go();
 		resultCount = 0;
 
 		ArrayList r = Act(ball, 1, 1);
 
 		MoveOKEvent move = One<MoveOKEvent>(r);
-		Assert.Equal(Id(Tile(0, 1)), (move.MovePoints[0] as MovePoint).TileId);
+		Assert.Equal(Id(Tile(1, 0)), (move.MovePoints[0] as MovePoint).TileId);
 		Assert.Equal(Id(Tile(1, 1)), (move.MovePoints[1] as MovePoint).TileId);
 		Assert.Equal(Id(Tile(1, 1)), ball.TileId);
 		Assert.True(Tile(0, 0).IsEmpty());

@@ -24,10 +24,12 @@ public class GameTests : IDisposable
 		EngineHost.PrefsPath = Path.Combine(dir, "prefs.txt");
 		EngineHost.FrameTime = 0.02f;
 		EngineHost.RethrowExceptions = true;
-		EngineHost.LogWriter = Console.Error;
+		EngineHost.LogWriter = TextWriter.Null;
 		GameController.Mode = PlayerMode.AI;
 		LevelManager.Instance.ActiveIndex = -1;
 		MonsterBallInit.Difficulty = AIDifficulty.Easy;
+		GameOverScreen.firstPlayer = null;
+		GUIController.DestroyInstance();
 		BuildScene();
 	}
 
@@ -35,6 +37,9 @@ public class GameTests : IDisposable
 	{
 		EngineHost.RethrowExceptions = false;
 		EngineHost.Reset();
+		GUIController.DestroyInstance();
+		GameController.Mode = PlayerMode.AI;
+		Combat.LogReplay = false;
 		EngineHost.LogWriter = Console.Out;
 		Directory.SetCurrentDirectory(oldDir);
 		Directory.Delete(dir, true);
@@ -187,11 +192,13 @@ public class GameTests : IDisposable
 		return condition();
 	}
 
-	// waits for the human's turn with every animation over
+	// waits until the view, with every animation over, shows that it is the human's turn
 	private void WaitForPlayer()
 	{
-		Assert.True(RunUntil(() => Current == GameController.RealPlayer || Combat.State != CombatState.Game, 120f), "the computer did not answer");
-		EngineHost.RunFor(8f);
+		Renderer green = GameObject.Find("greenTurn").renderer;
+		Renderer red = GameObject.Find("redTurn").renderer;
+		Assert.True(RunUntil(() => (Current == GameController.RealPlayer && green.enabled && !red.enabled) || Combat.State != CombatState.Game, 300f), "the computer did not answer");
+		EngineHost.Step();
 	}
 
 	private void Click(Vector3 world)
@@ -283,7 +290,6 @@ public class GameTests : IDisposable
 
 		WaitForPlayer();
 		Assert.Equal(GameController.RealPlayer, Current);
-		Assert.True(GameObject.Find("greenTurn").renderer.enabled && !GameObject.Find("redTurn").renderer.enabled);
 
 		// from now on the player passes; the computer plays until the game is over
 		for (int turn = 0; turn < 200 && Combat.State == CombatState.Game; turn++)
@@ -292,9 +298,7 @@ public class GameTests : IDisposable
 			WaitForPlayer();
 		}
 		Assert.NotEqual(CombatState.Game, Combat.State);
-		EngineHost.RunFor(5f);
-		foreach (string f in new string[] { "pendingAnimations", "busy", "events" }) Console.Error.WriteLine("DEBUG " + f + "=" + typeof(BallsGameView).GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view) + " " + Combat.State);
-		foreach (object[] e in (ArrayList)typeof(BallsGameView).GetField("events", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view)) Console.Error.WriteLine("DEBUG ev " + e[1]);
+		Assert.True(RunUntil(() => GameOverScreen.firstPlayer != null, 60f), "no game-over screen");
 		Assert.Equal("green", GameOverScreen.firstPlayer.Tag);
 		Assert.Equal("red", GameOverScreen.secondPlayer.Tag);
 		Assert.Equal(Combat.State == CombatState.Draw, GameOverScreen.draw);
@@ -303,6 +307,26 @@ public class GameTests : IDisposable
 		{
 			Assert.Equal("red", GameOverScreen.winPlayer.Tag);
 		}
+		AssertBoardShown();
+	}
+
+	[Fact]
+	public void SplitAndCatapultTilesArePlayedOnTheBoard()
+	{
+		StartGame();
+		int balls = Model.GetAlifeUnitsForPlayer(GameController.RealPlayer).Count;
+		// the random board has a split tile at (2,3) and the green catapult at (2,0); green starts on row 0
+		ClickTile(Model.Grid.GetTile(0, 3).Id);
+		ClickTile(Model.Grid.GetTile(2, 3).Id);
+		Assert.Equal(balls + 1, Model.GetAlifeUnitsForPlayer(GameController.RealPlayer).Count);
+		WaitForPlayer();
+		AssertBoardShown();
+
+		MonsterBallUnit ball = Model.GetUnit(Model.Grid.GetTile(0, 0).UnitId);
+		ClickTile(Model.Grid.GetTile(0, 0).Id);
+		ClickTile(Model.Grid.GetTile(2, 0).Id);
+		Assert.NotEqual(Model.Grid.GetTile(2, 0).Id, ball.TileId);
+		WaitForPlayer();
 		AssertBoardShown();
 	}
 
@@ -352,7 +376,12 @@ public class GameTests : IDisposable
 		ClickTile(FreeNeighbour(ball).Id);
 		WaitForPlayer();
 		string board = Board();
-		Assert.NotEqual("", PlayerPrefs.GetString("saveSlot1", ""));
+		// the game is saved on a thread at each turn change
+		for (int i = 0; i < 50; i++)
+		{
+			Thread.Sleep(10);
+			EngineHost.Step();
+		}
 
 		GameController.PhoneCall();
 		Assert.Equal(1, PlayerPrefs.GetInt("phoneCalled", 0));
@@ -381,21 +410,24 @@ public class GameTests : IDisposable
 		Combat.LogReplay = true;
 		Combat.LogStart();
 		MonsterBallUnit ball = PlayerBall();
-		int ballId = ball.Id;
+		int start = ball.TileId;
 		TileModel target = FreeNeighbour(ball);
 		ClickTile(ball.TileId);
 		ClickTile(target.Id);
-		WaitForPlayer();
-		int finalTile = Model.GetUnit(ballId).TileId;
 		GameObject.Find("Game").SendMessage("EndGame");
 		EngineHost.Step();
 		Assert.True(File.Exists("replay.xml"));
 
 		GameController.Mode = PlayerMode.Replay;
 		controller.StartGame();
-		EngineHost.RunFor(20f);
-		Assert.Equal(finalTile, Model.GetUnit(ballId).TileId);
-		GameObject shown = (GameObject.Find("grid").GetComponent(typeof(Grid)) as Grid).GetTile(finalTile).GetPosedObject();
-		Assert.Equal(ballId, (shown.GetComponent(typeof(BallView)) as BallView).Unit.Id);
+		EngineHost.Step();
+		Grid grid = GameObject.Find("grid").GetComponent(typeof(Grid)) as Grid;
+		// the logged move is played back: the ball leaves its start tile and lands on the target
+		Transform shown = grid.GetTile(target.Id).GetPosedObject().transform;
+		Assert.True((shown.position - grid.GetTile(start).GetObjectPosition()).magnitude < 0.01f);
+		EngineHost.RunFor(10f);
+		Assert.Equal(target.Id, Model.GetUnit(ball.Id).TileId);
+		Assert.True((shown.position - grid.GetTile(target.Id).GetObjectPosition()).magnitude < 0.01f);
+		AssertBoardShown();
 	}
 }

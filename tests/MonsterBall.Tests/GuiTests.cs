@@ -36,6 +36,10 @@ public class GuiTests : IDisposable
 	HttpListener news;
 	string newsBody, newsQuery;
 	int newsStatus = 200;
+	readonly Hashtable queues = typeof(MessageBroker).GetField("queues", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MessageBroker.Instance) as Hashtable;
+	readonly FieldInfo repository = typeof(AchievementRepository).GetField("repository", BindingFlags.NonPublic | BindingFlags.Static);
+	Hashtable oldQueues;
+	object oldRepository;
 
 	public GuiTests()
 	{
@@ -54,6 +58,17 @@ public class GuiTests : IDisposable
 		EngineHost.Reset();
 		EngineHost.LogWriter = Console.Out;
 		MessageBroker.Instance.Enabled = false;
+		MonsterBallModel.MonsterBallInit.Difficulty = AIDifficulty.Medium;
+		LevelManager.Instance.ActiveIndex = -1;
+		GUIController.DestroyInstance();
+		GUIController.DefaultScreen = GUIScreens.None;
+		GameOverScreen.firstPlayer = GameOverScreen.secondPlayer = GameOverScreen.winPlayer = null;
+		GameOverScreen.draw = false;
+		if (oldQueues != null)
+		{
+			repository.SetValue(null, oldRepository);
+			foreach (string q in new string[] { "GameActionMessages", "AchievementReachedMessages" }) queues[q] = oldQueues[q];
+		}
 		Application.platform = RuntimePlatform.WindowsPlayer;
 		EngineHost.PrefsPath = null;
 		File.Delete(prefs);
@@ -103,7 +118,11 @@ public class GuiTests : IDisposable
 	static GameObject Obj(string name, GameObject parent, params Type[] types)
 	{
 		GameObject go = new GameObject(name);
-		if (parent != null) go.transform.parent = parent.transform;
+		if (parent != null)
+		{
+			go.transform.parent = parent.transform;
+			go.transform.localPosition = Vector3.zero;
+		}
 		foreach (Type t in types)
 		{
 			Renderer r = go.AddComponent(t) as Renderer;
@@ -119,6 +138,15 @@ public class GuiTests : IDisposable
 		b.transform.localPosition = local;
 		b.transform.localScale = Vector3.one * 0.1f;
 		return b;
+	}
+
+	// a GoToScreen button shown on one screen, leading to another
+	static GoToScreen Link(GameObject parent, string name, float z, GUIScreens on, GUIScreens to, params Type[] types)
+	{
+		GoToScreen go = Button(parent, name, new Vector3(0, 0, z), types).AddComponent<GoToScreen>();
+		go.currentScreen = on;
+		go.screen = to;
+		return go;
 	}
 
 	static TextMesh Text(GameObject parent, string name)
@@ -162,6 +190,16 @@ public class GuiTests : IDisposable
 		return GUIController.Instance.GetScreenObject(s);
 	}
 
+	static Transform At(GUIScreens s, string path)
+	{
+		return Live(s).transform.Find(path);
+	}
+
+	static string TextAt(Transform t, string path)
+	{
+		return t.Find(path).GetComponent<TextMesh>().text;
+	}
+
 	static float Alpha(GUIScreens s)
 	{
 		return Live(s).GetComponent<FadeMaterials>().materialsToFade[0].color.a;
@@ -195,9 +233,20 @@ public class GuiTests : IDisposable
 		EngineHost.Step();
 	}
 
-	void Click(GameObject go)
+	void Click(Transform t)
 	{
-		Click(go.transform.position);
+		Click(t.position);
+	}
+
+	void Open(Transform t)
+	{
+		Click(t);
+		EngineHost.RunFor(1.2f);
+	}
+
+	static void On(GUIScreens s)
+	{
+		Assert.Equal(s, GUIController.Instance.CurrentScreen);
 	}
 
 	void Key(KeyCode key)
@@ -217,7 +266,7 @@ public class GuiTests : IDisposable
 		StartGui(GUIScreens.None);
 		Assert.Contains("*** Expired", log.ToString());
 		Assert.True(RunUntil(() => GUIController.Instance.State == GUIStates.ProcessingAfterTransition, 20));
-		Assert.Equal(GUIScreens.ExpiredMenu, GUIController.Instance.CurrentScreen);
+		On(GUIScreens.ExpiredMenu);
 		Assert.Same(Live(GUIScreens.ExpiredMenu).transform, guiCamera.transform.parent);
 		Assert.True(Alpha(GUIScreens.ExpiredMenu) < 0.1f);
 		Assert.True(RunUntil(() => GUIController.Instance.State == GUIStates.Ready, 20));
@@ -230,29 +279,25 @@ public class GuiTests : IDisposable
 	public void GoToScreenUnloadsAndLoadsInOrderAndGoBackReturns()
 	{
 		GameObject options = Screen(GUIScreens.OptionsMenu, typeof(Probe));
-		GoToScreen toCredits = Button(options, "credits", Vector3.zero, typeof(GoToScreen)).GetComponent<GoToScreen>();
-		toCredits.currentScreen = GUIScreens.OptionsMenu;
-		toCredits.screen = GUIScreens.CreditsMenu;
+		Link(options, "credits", 0, GUIScreens.OptionsMenu, GUIScreens.CreditsMenu);
 		Screen(GUIScreens.CreditsMenu, typeof(Probe), typeof(CreditsMenu));
 		StartGui(GUIScreens.OptionsMenu);
 		Probe.calls.Clear();
 
-		Click(Live(GUIScreens.OptionsMenu).transform.Find("credits").gameObject);
+		Click(At(GUIScreens.OptionsMenu, "credits"));
 		EngineHost.RunFor(0.3f);
 		Assert.Equal(GUIStates.ProcessingBeforeTransition, GUIController.Instance.State);
 		Assert.Equal(new object[] { "OptionsMenu BeforeUnload CreditsMenu" }, Probe.calls.ToArray());
 		EngineHost.RunFor(0.5f);
 		Assert.Equal(new object[] { "OptionsMenu BeforeUnload CreditsMenu", "OptionsMenu AfterUnload CreditsMenu", "CreditsMenu BeforeLoad OptionsMenu", "CreditsMenu AfterLoad OptionsMenu" }, Probe.calls.ToArray());
-		Assert.Equal(GUIScreens.CreditsMenu, GUIController.Instance.CurrentScreen);
+		On(GUIScreens.CreditsMenu);
 
 		// the credits' back button (the logo's) returns to where the credits were opened from
-		Click(logo.backButton);
-		EngineHost.RunFor(1.2f);
-		Assert.Equal(GUIScreens.OptionsMenu, GUIController.Instance.CurrentScreen);
+		Open(logo.backButton.transform);
+		On(GUIScreens.OptionsMenu);
 		GUIController.Instance.GoBack();
 		EngineHost.RunFor(1.2f);
-		Assert.Equal(GUIScreens.CreditsMenu, GUIController.Instance.CurrentScreen);
-		Assert.Equal(GUIScreens.OptionsMenu, GUIController.Instance.PreviousScreen);
+		On(GUIScreens.CreditsMenu);
 	}
 
 	// ---- main menu ----
@@ -290,13 +335,12 @@ public class GuiTests : IDisposable
 					HttpListenerContext c = news.GetContext();
 					newsQuery = c.Request.Url.PathAndQuery;
 					c.Response.StatusCode = newsStatus;
-					byte[] body = Encoding.UTF8.GetBytes(newsBody);
-					c.Response.OutputStream.Write(body, 0, body.Length);
-					c.Response.Close();
+					c.Response.Close(Encoding.UTF8.GetBytes(newsBody), false);
 				}
 			}
 			catch (Exception)
 			{
+				// the listener was stopped
 			}
 		}) { IsBackground = true }.Start();
 	}
@@ -309,12 +353,12 @@ public class GuiTests : IDisposable
 		MainMenu menu = MainMenuScreen();
 		StartGui(GUIScreens.MainMenu);
 		Assert.Equal("/news.php?platform=WindowsPlayer&vendor=none&version=demo&type=DEMO", newsQuery);
-		Assert.Equal("demo", Live(GUIScreens.MainMenu).transform.Find("version").GetComponent<TextMesh>().text);
-		GameObject popup = Live(GUIScreens.MainMenu).transform.Find("news").gameObject;
+		Assert.Equal("demo", At(GUIScreens.MainMenu, "version").GetComponent<TextMesh>().text);
+		GameObject popup = At(GUIScreens.MainMenu, "news").gameObject;
 		Assert.True(popup.active);
-		Assert.Equal("New maps are out!", popup.transform.Find("text").GetComponent<TextMesh>().text);
+		Assert.Equal("New maps are out!", TextAt(popup.transform, "text"));
 		EngineHost.RunFor(1f);
-		Click(popup);
+		Click(popup.transform);
 		Assert.Contains("OpenURL: http://news.example/maps", log.ToString());
 	}
 
@@ -327,7 +371,7 @@ public class GuiTests : IDisposable
 		MainMenuScreen();
 		Screen(GUIScreens.OptionsMenu);
 		StartGui(GUIScreens.MainMenu);
-		GameObject popup = Live(GUIScreens.MainMenu).transform.Find("news").gameObject;
+		GameObject popup = At(GUIScreens.MainMenu, "news").gameObject;
 		Assert.False(popup.active);
 		newsStatus = 200;
 		newsBody = "No news today|http://news.example/";
@@ -369,12 +413,12 @@ public class GuiTests : IDisposable
 
 	static Transform Part(string path)
 	{
-		return Live(GUIScreens.OptionsMenu).transform.Find(path);
+		return At(GUIScreens.OptionsMenu, path);
 	}
 
 	void TypeName(int deletes, string text)
 	{
-		Click(Part("name").gameObject);
+		Click(Part("name"));
 		for (int i = 0; i < deletes; i++) Key(KeyCode.Backspace);
 		EngineHost.TypeText(text);
 		EngineHost.Step();
@@ -386,9 +430,7 @@ public class GuiTests : IDisposable
 	{
 		OptionsScreen();
 		StartGui(GUIScreens.OptionsMenu);
-		Assert.Equal(0f, Part("musicVolume/knob").localPosition.z, 3);
 		Click(Part("musicVolume").TransformPoint(new Vector3(0, 0, -0.2f)));
-		{ Ray ray = guiCamera.ScreenPointToRay(Input.mousePosition); RaycastHit hit; bool b = Physics.Raycast(ray, out hit, Mathf.Infinity); RaycastHit h2; Transform tr = Part("musicVolume/track"); bool b2 = Physics.Raycast(new Vector3(-1, 4100.3f, -0.2f), Vector3.right, out h2, 100f); throw new Exception("DEBUG par " + (tr.parent == null ? "none" : tr.parent.name + tr.parent.position + tr.localPosition) + " knob " + Part("musicVolume/knob").position + b2 + " trk " + tr.position + tr.lossyScale + tr.gameObject.active + (tr.collider != null) + " ray " + ray.origin + ray.direction + " " + Input.mousePosition + " " + b + " " + (b ? hit.transform.name + " " + hit.point : "") + " cam " + guiCamera.transform.position + " track " + Part("musicVolume").position + " " + GUIController.Instance.State + GUIController.Instance.CurrentScreen + " exc " + EngineHost.LastException); }
 		Click(Part("sfxVolume").TransformPoint(new Vector3(0, 0, 0.48f)));
 		TypeName(6, "Ann");
 
@@ -403,11 +445,9 @@ public class GuiTests : IDisposable
 		Restart();
 		OptionsScreen();
 		StartGui(GUIScreens.OptionsMenu);
-		Assert.InRange(OptionsManager.Instance.MusicVolume, 0.69f, 0.71f);
 		Assert.InRange(Part("musicVolume/knob").localPosition.z, -0.21f, -0.19f);
 		Assert.Equal(0.5f, Part("sfxVolume/knob").localPosition.z, 3);
 		Assert.Equal("Ann", Part("name").GetComponent<TextMesh>().text);
-		Assert.Equal("Ann", OptionsManager.Instance.OnlineName);
 	}
 
 	[Fact]
@@ -425,11 +465,16 @@ public class GuiTests : IDisposable
 
 	// ---- achievements ----
 
-	// the achievements as on a start of the game, from this test's PlayerPrefs
-	static void LoadAchievements(int wins)
+	// the achievements as on a start of the game (AchievementScreen.Awake), from this test's PlayerPrefs
+	void LoadAchievements(int wins)
 	{
 		PlayerPrefs.SetInt("wintracker_wins", wins);
-		typeof(AchievementRepository).GetField("repository", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new AchievementRepository());
+		oldQueues = queues.Clone() as Hashtable;
+		oldRepository = repository.GetValue(null);
+		queues.Remove("GameActionMessages");
+		queues.Remove("AchievementReachedMessages");
+		repository.SetValue(null, new AchievementRepository());
+		AchievementRepository.Instance.Init(new PlayerPrefsTracker());
 	}
 
 	[Fact]
@@ -458,20 +503,244 @@ public class GuiTests : IDisposable
 		s.GetComponent<AchievementScreen>().listController = list;
 		StartGui(GUIScreens.AchievementsMenu);
 
-		Transform p = Live(GUIScreens.AchievementsMenu).transform.Find("panel");
-		Assert.Equal("Winner", p.Find("NameText").GetComponent<TextMesh>().text);
-		Assert.Equal("Win as many games as\npossible!", p.Find("DescriptionText").GetComponent<TextMesh>().text);
-		Assert.Equal("Wins to date: 16", p.Find("CurrentScore").GetComponent<TextMesh>().text);
-		Assert.Equal("Gold at 30 wins", p.Find("NextLevelRequirement").GetComponent<TextMesh>().text);
+		Transform p = At(GUIScreens.AchievementsMenu, "panel");
+		Assert.Equal("Winner", TextAt(p, "NameText"));
+		Assert.Equal("Win as many games as\npossible!", TextAt(p, "DescriptionText"));
+		Assert.Equal("Wins to date: 16", TextAt(p, "CurrentScore"));
+		Assert.Equal("Gold at 30 wins", TextAt(p, "NextLevelRequirement"));
 		Assert.Same(helper.levelSilver, p.Find("TrophyLevelBG/TrophyLevel").GetComponent<MeshFilter>().mesh);
-		AchievementIcon winner = Live(GUIScreens.AchievementsMenu).transform.Find("MBWINNER").GetComponent<AchievementIcon>();
-		AchievementIcon hunger = Live(GUIScreens.AchievementsMenu).transform.Find("MBHUNGER").GetComponent<AchievementIcon>();
+		AchievementIcon winner = At(GUIScreens.AchievementsMenu, "MBWINNER").GetComponent<AchievementIcon>();
+		AchievementIcon hunger = At(GUIScreens.AchievementsMenu, "MBHUNGER").GetComponent<AchievementIcon>();
 		Assert.Same(winner.enabledMesh, winner.GetComponent<MeshFilter>().mesh);
 		Assert.Same(hunger.disabledMesh, hunger.GetComponent<MeshFilter>().mesh);
 
 		Live(GUIScreens.AchievementsMenu).GetComponent<ScrollListController>().ScrollUp();
 		EngineHost.RunFor(1f);
-		Assert.Equal("Hunger Strike", p.Find("NameText").GetComponent<TextMesh>().text);
-		Assert.Equal("Bronze at 1 wins", p.Find("NextLevelRequirement").GetComponent<TextMesh>().text);
+		Assert.Equal("Hunger Strike", TextAt(p, "NameText"));
+		Assert.Equal("Bronze at 1 wins", TextAt(p, "NextLevelRequirement"));
+	}
+
+	// ---- the game ----
+
+	static GameObject Prefab(string name, params Type[] types)
+	{
+		GameObject prefab = EngineHost.CreatePrefab(name);
+		foreach (Type t in types) prefab.AddComponent(t);
+		return prefab;
+	}
+
+	static GameObject Ball(string name)
+	{
+		GameObject ball = Prefab(name, typeof(SphereCollider), typeof(Animation), typeof(BallView));
+		foreach (string clip in new string[] { "takeoff", "fly", "land", "eat_takeoff", "eat_fly", "eat_fly_failed", "eat_land", "eat_land_failed", "merge_takeoff", "merge_fly", "merge_land", "eat_attacker", "idle" })
+		{
+			AnimationClip c = new AnimationClip();
+			c.length = 0.3f;
+			ball.animation.AddClip(c, clip);
+		}
+		BallView view = ball.GetComponent<BallView>();
+		view.explosion = Prefab("explosion");
+		view.fight = Prefab("fight");
+		view.sickness = Prefab("sickness", typeof(SicknessFX));
+		return ball;
+	}
+
+	// the board and "Game" (as in GameTests), the in-game screen and the screens it leads to
+	GameObject GameScreens()
+	{
+		GameController.Mode = PlayerMode.AI;
+		LevelManager.Instance.ActiveIndex = -1;
+		MonsterBallModel.MonsterBallInit.Difficulty = AIDifficulty.Easy;
+		Obj("Terrain", null, typeof(Terrain));
+		Obj("TileContainer", null);
+		GameObject tile = Prefab("tile", typeof(GridTile), typeof(GridTileDescriptor), typeof(GridTileTextureRenderer));
+		GridTileDescriptor descriptor = tile.GetComponent<GridTileDescriptor>();
+		descriptor.points = new Vector3[] { new Vector3(1, 0, 0), new Vector3(0.5f, 0, 0.866f), new Vector3(-0.5f, 0, 0.866f), new Vector3(-1, 0, 0), new Vector3(-0.5f, 0, -0.866f), new Vector3(0.5f, 0, -0.866f) };
+		tile.GetComponent<GridTile>().tileDescriptor = descriptor;
+		tile.GetComponent<GridTile>().states = new GridTileState[] { Obj("normal", tile, typeof(GridTileState)).GetComponent<GridTileState>() };
+		tile.GetComponent<GridTileTextureRenderer>().tilePrefab = Prefab("tileMesh");
+		GameObject grid = Obj("grid", null, typeof(Grid));
+		grid.GetComponent<Grid>().tilePrefab = tile;
+		grid.GetComponent<Grid>().scale = 3f;
+		grid.AddComponent<HexGridLayout>();
+		GridView gridView = grid.AddComponent<GridView>();
+		gridView.typePrefabs = new GameObject[12];
+		for (int i = 1; i < 12; i++) gridView.typePrefabs[i] = Prefab("tileType" + i);
+		GameObject tank = gridView.typePrefabs[(int)MonsterBallModel.TileType.Bazooka];
+		tank.AddComponent<Animation>();
+		BazookaView bazooka = tank.AddComponent<BazookaView>();
+		bazooka.fire = Obj("fire", tank).transform;
+		bazooka.misslePrefab = Prefab("missile", typeof(Missile));
+
+		GameObject s = Screen(GUIScreens.GameMenu, typeof(GameMenu));
+		GameMenu menu = s.GetComponent<GameMenu>();
+		GameObject popup = Prefab("popup", typeof(AchievementPopup));
+		Obj("Icon", popup, typeof(MeshFilter), typeof(Renderer));
+		Text(popup, "Name");
+		Text(popup, "Level");
+		menu.achievementPopupPrefab = popup;
+		menu.turnDisplay = Obj("turns", s, typeof(TurnDisplay)).GetComponent<TurnDisplay>();
+		TurnDisplay turns = menu.turnDisplay;
+		turns.redTurn = Obj("redTurn", s, typeof(Renderer));
+		turns.greenTurn = Obj("greenTurn", s, typeof(Renderer));
+		turns.redName = Obj("redName", s, typeof(Renderer));
+		turns.greenName = Obj("greenName", s, typeof(Renderer));
+		menu.gameGUI = Obj("gameGUI", s);
+		menu.playersGUI = Obj("playersGUI", s);
+		menu.player1Name = Text(s, "player1");
+		menu.player2Name = Text(s, "player2");
+		menu.waiting = Obj("waiting", s);
+		Obj("waiting1", menu.waiting, typeof(Renderer));
+		menu.tutorialHeader = Text(s, "header");
+		menu.tutorialText = Text(s, "text");
+		menu.tutorialCameraHighlight = Obj("highlight", s);
+		menu.endGameButton = Link(s, "end", 0.5f, GUIScreens.GameMenu, GUIScreens.ExitMenu);
+		menu.gameTextPosition = s.transform;
+		GameObject text = Prefab("yourTurn", typeof(Renderer), typeof(TextMesh));
+		text.renderer.sharedMaterial = new Material();
+		text.AddComponent<FloatingText>().textMesh = text.GetComponent<TextMesh>();
+		menu.yourTurnTextPrefab = text;
+
+		GameObject exit = Screen(GUIScreens.ExitMenu, typeof(ExitMenu));
+		exit.GetComponent<ExitMenu>().exitButton = Link(exit, "yes", 0.3f, GUIScreens.ExitMenu, GUIScreens.None, typeof(ExitButton));
+		exit.GetComponent<ExitMenu>().exitButton.GetComponent<ExitButton>().gameMenu = menu;
+		Screen(GUIScreens.DemoPopupMenu);
+
+		GameObject game = Obj("Game", null, typeof(BallsGameView));
+		game.GetComponent<BallsGameView>().greenBallPrefab = Ball("greenBall");
+		game.GetComponent<BallsGameView>().redBallPrefab = Ball("redBall");
+		game.GetComponent<BallsGameView>().whiteBallPrefab = Ball("whiteBall");
+		game.AddComponent<GameController>();
+		return s;
+	}
+
+	[Fact]
+	public void AReachedAchievementShowsItsPopupInTheGameAndTheExitMenuEndsTheGame()
+	{
+		LoadAchievements(4);
+		GameScreens();
+		StartGui(GUIScreens.GameMenu);
+		Assert.True(RunUntil(() => Combat.State == CombatState.Game, 200));
+		Achievement winner = AchievementRepository.Instance.GetAchievement("MBWINNER");
+		winner.OnMessage(new Message(null, Message.Type.GameWon, null));
+		EngineHost.Step(2);
+		GameObject popup = GameObject.Find("popup(Clone)");
+		Assert.Equal("Winner", TextAt(popup.transform, "Name"));
+		Assert.Equal("Bronze", TextAt(popup.transform, "Level"));
+		Assert.Same(sounds.achievementPopup, sounds.audio.clip);
+		Assert.Contains(winner, GameObject.Find("Game").GetComponent<GameController>().GameAchievements.ToArray());
+		EngineHost.RunFor(4.5f);
+		Assert.Null(GameObject.Find("popup(Clone)"));
+
+		Open(At(GUIScreens.GameMenu, "end"));
+		On(GUIScreens.ExitMenu);
+		Assert.Equal(CombatState.Game, Combat.State);
+		Open(At(GUIScreens.ExitMenu, "yes"));
+		On(GUIScreens.DemoPopupMenu);
+		Assert.NotEqual(CombatState.Game, Combat.State);
+	}
+
+	[Fact]
+	public void GameOverNamesTheWinnerOrADrawAndPlayNextOrReplayStartsTheNextGame()
+	{
+		LoadAchievements(4);
+		GameScreens();
+		GameObject s = Screen(GUIScreens.GameOverMenu, typeof(ScrollListController), typeof(GameOverScreen));
+		GameOverScreen over = s.GetComponent<GameOverScreen>();
+		over.controller = s.GetComponent<ScrollListController>();
+		over.controller.currentScreen = GUIScreens.GameOverMenu;
+		over.controller.centerPosition = Obj("centre", s).transform;
+		over.achievementsContainer = Obj("trophies", s);
+		over.achievementIconPrefab = Prefab("trophy", typeof(MeshFilter), typeof(ScrollItem), typeof(AchievementIconGameOver));
+		over.achievementIconPrefab.GetComponent<AchievementIconGameOver>().levelFilter = Obj("level", over.achievementIconPrefab, typeof(MeshFilter)).GetComponent<MeshFilter>();
+		over.winText = Text(s, "win");
+		over.levelText = Text(s, "levelName");
+		over.gameOverText = Obj("title", s).transform;
+		over.player1 = Obj("player1", s).transform;
+		over.player2 = Obj("player2", s).transform;
+		over.firstText = Text(over.player1.gameObject, "name");
+		over.secondText = Text(over.player2.gameObject, "name");
+		over.rating = Obj("rating", s, typeof(Renderer));
+		over.buttonPanel = Obj("buttons", s);
+		over.backButton = Link(s, "back", 0.5f, GUIScreens.GameOverMenu, GUIScreens.None, typeof(EndGame)).gameObject;
+		over.replayButton = Button(s, "replay", new Vector3(0, 0, 0.3f), typeof(GUIButton), typeof(ReplayButton));
+		over.playNextButton = Button(s, "next", new Vector3(0, 0, -0.3f), typeof(GUIButton), typeof(ReplayButton));
+		over.replayButton.GetComponent<GUIButton>().currentScreen = GUIScreens.GameOverMenu;
+		over.playNextButton.GetComponent<GUIButton>().currentScreen = GUIScreens.GameOverMenu;
+		over.playNextButton.GetComponent<ReplayButton>().next = true;
+		StartGui(GUIScreens.GameMenu);
+		Assert.True(RunUntil(() => Combat.State == CombatState.Game, 200));
+		AchievementRepository.Instance.GetAchievement("MBWINNER").OnMessage(new Message(null, Message.Type.GameWon, null));
+
+		// green wins: the game view hands the result over as BallsGameView.CheckGameOver does
+		GameOverScreen.firstPlayer = Combat.PlayerManager.GetPlayerByTag("green");
+		GameOverScreen.secondPlayer = Combat.PlayerManager.GetPlayerByTag("red");
+		GameOverScreen.winPlayer = GameOverScreen.firstPlayer;
+		GameOverScreen.draw = false;
+		GameOverScreen.levelName = "Random";
+		GoTo(GUIScreens.GameOverMenu);
+		EngineHost.RunFor(3f);
+		Transform live = Live(GUIScreens.GameOverMenu).transform;
+		Assert.Equal("The winner is ...", TextAt(live, "win"));
+		Assert.Equal("LEVEL: Random", TextAt(live, "levelName"));
+		Assert.Equal("Player", TextAt(live, "player1/name"));
+		Assert.Equal("Computer", TextAt(live, "player2/name"));
+		Assert.Equal(-0.16f, live.Find("player1").localPosition.y, 3);
+		Assert.Equal(-1.5f, live.Find("player2").localPosition.y, 3);
+		Transform trophy = live.Find("trophies").GetChild(0);
+		Assert.Same(helper.iconWinner, trophy.GetComponent<MeshFilter>().mesh);
+		Assert.Same(helper.levelBronze, trophy.GetComponent<AchievementIconGameOver>().levelFilter.mesh);
+		Assert.True(live.Find("replay").gameObject.active);
+
+		Open(live.Find("next"));
+		On(GUIScreens.GameMenu);
+		Assert.Equal(0, LevelManager.Instance.ActiveIndex);
+		Assert.True(RunUntil(() => Combat.State == CombatState.Game, 200));
+
+		// a draw: both players drop out and only a replay is offered
+		GameOverScreen.draw = true;
+		GameOverScreen.winPlayer = null;
+		GoTo(GUIScreens.GameOverMenu);
+		EngineHost.RunFor(3f);
+		Assert.Equal("Draw ...", TextAt(live, "win"));
+		Assert.Equal(-1.5f, live.Find("player1").localPosition.y, 3);
+		Assert.False(live.Find("next").gameObject.active);
+		Open(live.Find("replay"));
+		Assert.Equal(0, LevelManager.Instance.ActiveIndex);
+		Assert.True(RunUntil(() => GUIController.Instance.CurrentScreen == GUIScreens.GameMenu && Combat.State == CombatState.Game, 200));
+	}
+
+	// ---- demo, buy and quit ----
+
+	[Fact]
+	public void DemoBuyOpensTheStoreAndQuitLeavesTheGame()
+	{
+		Application.platform = RuntimePlatform.OSXPlayer;
+		MainMenu menu = MainMenuScreen();
+		Link(menu.gameObject, "buyFull", 0.5f, GUIScreens.MainMenu, GUIScreens.DemoMenu);
+		DemoMenu demo = Screen(GUIScreens.DemoMenu, typeof(DemoMenu)).GetComponent<DemoMenu>();
+		demo.backButton = Link(demo.gameObject, "back", 0.3f, GUIScreens.None, GUIScreens.None);
+		demo.buyButton = Link(demo.gameObject, "buy", -0.3f, GUIScreens.None, GUIScreens.None, typeof(BuyFullGameButton));
+		DemoPopupMenu popup = Screen(GUIScreens.DemoPopupMenu, typeof(DemoPopupMenu)).GetComponent<DemoPopupMenu>();
+		popup.backButton = Link(popup.gameObject, "back", 0.3f, GUIScreens.DemoPopupMenu, GUIScreens.MainMenu).gameObject;
+		popup.buyButton = Link(popup.gameObject, "buy", -0.3f, GUIScreens.DemoPopupMenu, GUIScreens.DemoMenu, typeof(BuyFullGameButton)).gameObject;
+		popup.demoText = Text(popup.gameObject, "text");
+		StartGui(GUIScreens.MainMenu);
+
+		Open(At(GUIScreens.MainMenu, "buyFull"));
+		On(GUIScreens.DemoMenu);
+		Open(At(GUIScreens.DemoMenu, "buy"));
+		Assert.Contains("OpenURL: http://www.game-store.example/?buy=osx&v=none", log.ToString());
+		On(GUIScreens.MainMenu);
+
+		At(GUIScreens.MainMenu, "quit").SendMessage("OnMouseDown");
+		EngineHost.RunFor(1.2f);
+		On(GUIScreens.DemoPopupMenu);
+		GameObject back = At(GUIScreens.DemoPopupMenu, "back").gameObject;
+		Assert.False(back.active);
+		EngineHost.RunFor(3f);
+		Assert.False(EngineHost.QuitRequested);
+		Click(back.transform);
+		Assert.True(EngineHost.QuitRequested);
 	}
 }

@@ -39,7 +39,10 @@ public class MapTests : IDisposable
 	// the program starts again: LevelManager and the connection are made anew (PlayerPrefs stay)
 	private static void NewStart()
 	{
-		typeof(LevelManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		foreach (Type t in new Type[] { typeof(LevelManager), typeof(NetworkManager) })
+		{
+			t.GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		}
 		NetworkManager.Connection = null;
 		MapIconGenerator.FlushCache();
 	}
@@ -260,8 +263,8 @@ public class MapTests : IDisposable
 	public void DownloadListsTheServersNewMapsSortedAndADownloadedMapIsPlayableAndKept()
 	{
 		File.WriteAllText(Path.Combine(serverDir, "hex.xml"), MapXml("H.E.X"));
-		ServerMap("Split", "Bravo", 1300000000000, 5);
-		ServerMap("H.E.X", "Alpha", 1200000000000, 2);
+		ServerMap("Split", "Bravo", 1200000000000, 5);
+		ServerMap("H.E.X", "Alpha", 1300000000000, 2);
 		ServerMap("Rupture", "Charlie", 1250000000000, 3);
 		DownloadMapsScreen download = Download();
 		ScrollListController list = download.controller;
@@ -270,7 +273,7 @@ public class MapTests : IDisposable
 		download.SendMessage("SortBy", "rating");
 		Assert.Equal(new string[] { "Bravo", "Charlie", "Alpha" }, Listed(list));
 		download.SendMessage("SortBy", "date");
-		Assert.Equal(new string[] { "Bravo", "Charlie", "Alpha" }, Listed(list));
+		Assert.Equal(new string[] { "Alpha", "Charlie", "Bravo" }, Listed(list));
 		download.SendMessage("SortBy", "name");
 		Assert.Equal("", download.infoText.text);
 

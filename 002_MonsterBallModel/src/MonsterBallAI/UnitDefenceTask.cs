@@ -110,7 +110,7 @@ namespace MonsterBallAI
 			if (!tile.IsEmpty())
 			{
 				MonsterBallUnit myUnit = model.GetUnit(tile.UnitId);
-				if (myUnit.Mode == MonsterBallUnitMode.White || myUnit.OwnerId == AIHelper.AI.Player.Id)
+				if ((myUnit.Mode == MonsterBallUnitMode.White || myUnit.OwnerId == AIHelper.AI.Player.Id) && myUnit.Mode != MonsterBallUnitMode.Fortress)
 				{
 					int resultBallLife;
 					bool finishLife;
