@@ -122,6 +122,8 @@ public static class HostScene
 		BuildGameMenu(AddScreen(set, GUIScreens.GameMenu, 1));
 		BuildGameOverMenu(AddScreen(set, GUIScreens.GameOverMenu, 2));
 		BuildMainMenu(AddScreen(set, GUIScreens.MainMenu, 3));
+		// its Awake opens the achievements (AchievementScreen.cs:24), as the scene's screen does at start
+		AddScreen(set, GUIScreens.AchievementsMenu, 4).AddComponent(typeof(AchievementScreen));
 		return set;
 	}
 

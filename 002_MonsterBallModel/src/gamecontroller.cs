@@ -96,6 +96,7 @@ public class GameController : MonoBehaviour
 	        switch (Mode)
 	        {
 	            case PlayerMode.AI : LocalGame(); break;
+	            case PlayerMode.Hotseat : LocalGame(); break;
 	            case PlayerMode.Replay: ReplayGame(); break;
 	            case PlayerMode.Tutorial : TutorialGame(); break;
 				default: break;
