@@ -95,6 +95,7 @@ public class TutorialManager : MonoBehaviour
 			desc.text = "";
 			
 			cameraHighlight.active = false;
+			gameView.InputDisabled = false;
 		}
 	}
 	

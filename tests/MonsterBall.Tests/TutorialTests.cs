@@ -399,5 +399,13 @@ public class TutorialTests : IDisposable
 		Assert.False(brokerOnInTutorial);
 		Assert.Equal(achievements, AchievementPrefs());
 		Assert.Empty(Get<GameController>(GameObject.Find("Game")).GameAchievements);
+
+		// the next game takes the player's input again
+		GameController.Mode = PlayerMode.Hotseat;
+		GUIController.Instance.GoToScreen(GUIScreens.GameMenu);
+		Assert.True(Run(() => Combat.State == CombatState.Game && ViewIdle(), 10f));
+		Player first = Combat.TurnController.GetCurrentPlayer();
+		GameObject.Find("Game").SendMessage("NextTurn", false);
+		Assert.True(Run(() => Combat.TurnController.GetCurrentPlayer() != first, 10f));
 	}
 }
