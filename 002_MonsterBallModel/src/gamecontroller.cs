@@ -37,6 +37,7 @@ public class GameController : MonoBehaviour
 	private bool saveCanceled;
 	private XmlDocument saveDoc;
 	private XmlNode game;
+	private Thread saveThread;
 	
 	public static bool NextTurnDisabled = false;
 	public static int TurnLimitTime = 0;
@@ -448,6 +449,7 @@ public class GameController : MonoBehaviour
 	public void SaveGame()
 	{
 		if(Mode==PlayerMode.AI || Mode==PlayerMode.Hotseat) {//don't save replays or networked games
+			if(saveThread!=null) saveThread.Join();//the last save's thread still writes saveDoc and game
 			saveDoc = new XmlDocument();
 			game = saveDoc.CreateElement("game");
 			saveDoc.AppendChild(game);
@@ -459,7 +461,7 @@ public class GameController : MonoBehaviour
 			game.AppendChild(turnController);//save#1		
 			
 			modelToSave = model.CloneVirtual() as MBModel;
-			Thread saveThread = new Thread(SaveGameThread);
+			saveThread = new Thread(SaveGameThread);
 			saveGameToPrefs = false;
 			saveCanceled = false;
 			StartCoroutine( SaveGameToPrefs() );

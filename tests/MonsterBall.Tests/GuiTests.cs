@@ -67,7 +67,8 @@ public class GuiTests : IDisposable
 		if (oldQueues != null)
 		{
 			repository.SetValue(null, oldRepository);
-			foreach (string q in new string[] { "GameActionMessages", "AchievementReachedMessages" }) queues[q] = oldQueues[q];
+			queues.Clear();
+			foreach (DictionaryEntry e in oldQueues) queues[e.Key] = e.Value;
 		}
 		Application.platform = RuntimePlatform.WindowsPlayer;
 		EngineHost.PrefsPath = null;

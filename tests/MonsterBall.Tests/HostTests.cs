@@ -22,6 +22,7 @@ public class HostTests : IDisposable
 	public void Dispose()
 	{
 		EngineHost.Reset();
+		GUIController.DestroyInstance();
 		EngineHost.LogWriter = Console.Out;
 		File.Delete(prefs);
 	}

@@ -19,6 +19,7 @@ public class MapTests : IDisposable
 		serverDir = Path.Combine(dir, "server");
 		Directory.CreateDirectory(serverDir);
 		EngineHost.Reset();
+		GUIController.DestroyInstance();
 		EngineHost.PrefsPath = Path.Combine(dir, "prefs.txt");
 		EngineHost.RethrowExceptions = true;
 		EngineHost.LogWriter = TextWriter.Null;
