@@ -124,6 +124,9 @@ public static class HostScene
 		BuildMainMenu(AddScreen(set, GUIScreens.MainMenu, 3));
 		// its Awake opens the achievements (AchievementScreen.cs:24), as the scene's screen does at start
 		AddScreen(set, GUIScreens.AchievementsMenu, 4).AddComponent(typeof(AchievementScreen));
+		// where the game-over screen's back button leads (GameOverScreen.cs:113)
+		GameObject popup = AddScreen(set, GUIScreens.DemoPopupMenu, 5);
+		(popup.AddComponent(typeof(DemoPopupMenu)) as DemoPopupMenu).backButton = Shown(Part("backButton", popup));
 		return set;
 	}
 
@@ -319,7 +322,8 @@ public static class HostScene
 	private static GameObject BallPrefab(string name)
 	{
 		GameObject ball = Shown(EngineHost.CreatePrefab(name));
-		ball.AddComponent(typeof(SphereCollider));
+		// within its own tile (1.732 between centres) at maxScale 5
+		(ball.AddComponent(typeof(SphereCollider)) as SphereCollider).radius = 0.17f;
 		Clips(ball.AddComponent(typeof(Animation)) as Animation, "takeoff", "fly", "land", "eat_takeoff", "eat_fly", "eat_fly_failed",
 			"eat_land", "eat_land_failed", "merge_takeoff", "merge_fly", "merge_land", "eat_attacker", "idle");
 		BallView view = ball.AddComponent(typeof(BallView)) as BallView;

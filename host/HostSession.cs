@@ -26,6 +26,7 @@ public class HostSession
 		"  levels                                        the levels by index\n" +
 		"  click <tile id> | click <i>,<j>               click a tile, or the ball on it\n" +
 		"  next                                          the next-turn button\n" +
+		"  press next|replay|back                        the game-over screen's play next, replay and back\n" +
 		"  cam pan|zoom|rotate                           move the camera (drag, wheel, right drag)\n" +
 		"  wait <seconds>                                let the game run\n" +
 		"  board                                         print the board\n" +
@@ -93,6 +94,7 @@ public class HostSession
 				case "levels": Levels(); break;
 				case "click": Click(words); break;
 				case "next": NextTurn(); break;
+				case "press": Press(words); break;
 				case "cam": MoveCamera(words); break;
 				case "wait": RunFor(words.Length > 1 ? Convert.ToSingle(words[1]) : 1f); break;
 				case "board": shownBoard = ""; break;
@@ -280,6 +282,27 @@ public class HostSession
 		RunFor(0.1f);
 		RunUntil(() => Shown(false), SettleTime);
 		ShowBoard();
+		Settle();
+	}
+
+	// a game-over button, pressed as a click does: the button's own message, as GUIButton (ButtonClicked) and
+	// GoToScreen send it while the GUI is Ready
+	private void Press(string[] words)
+	{
+		GameOverScreen over = UnityEngine.Object.FindObjectOfType(typeof(GameOverScreen)) as GameOverScreen;
+		string name = words.Length > 1 ? words[1] : "";
+		GameObject button = null;
+		if (over != null && ScreenReady() && GUIController.Instance.CurrentScreen == GUIScreens.GameOverMenu)
+		{
+			button = name == "next" ? over.playNextButton : (name == "replay" ? over.replayButton : (name == "back" ? over.backButton : null));
+		}
+		if (button == null || !button.active)
+		{
+			output.WriteLine("No " + (name == "next" ? "play next" : name) + " button on this screen.");
+			return;
+		}
+		button.SendMessage(name == "back" ? "OnMouseDownEvent" : "ButtonClicked");
+		RunUntil(GameStarted, 10f);
 		Settle();
 	}
 
@@ -569,10 +592,6 @@ public class HostSession
 		foreach (MBTileModel tile in model.Grid.Tiles)
 		{
 			int type = (int)tile.Type;
-			if (tile.Secret)
-			{
-				type = (int)TileType.Normal;
-			}
 			cells[tile.IPos, tile.JPos] = type < TileNames.Length ? TileNames[type] : "??";
 			if (type != (int)TileType.Normal && type != (int)TileType.Obstacle)
 			{

@@ -57,6 +57,14 @@ public class BallsGameView : MonoBehaviour
 		gridView = grid.GetComponent(typeof(GridView)) as GridView;
 		grid.SendMessage("SetGrid", grid);
 		grid.SendMessage("UpdateTileObjects");
+		foreach (MBTileModel tile in model.Grid.Tiles)
+		{
+			if (tile.Secret)
+			{
+				// a revealed Secret tile is drawn by its reveal event, which a resumed board has not had
+				gridView.UpdateTileObject(tile);
+			}
+		}
 		foreach (MonsterBallUnit unit in model.Units)
 		{
 			if (!unit.IsDead() && unit.TileId != -1)

@@ -8,11 +8,6 @@ namespace UnityEngine
 			EngineHost.WriteLog(message == null ? "Null" : message.ToString());
 		}
 
-		public static void LogWarning(object message)
-		{
-			EngineHost.WriteLog("Warning: " + message);
-		}
-
 		public static void LogError(object message)
 		{
 			EngineHost.WriteLog("Error: " + message);

@@ -136,20 +136,38 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
-		// Unity sends OnMouseDown to the object whose collider is under the mouse (seen from Camera.main) on a left press
+		// Unity sends OnMouseDown, on a left press, to the object whose collider is under the mouse, seen through the
+		// enabled cameras from the highest depth down: the first camera that sees one
 		private static void SendMouseDown()
 		{
-			Camera cam = Camera.main;
-			RaycastHit hit;
-			if (Input.GetMouseButtonDown(0) && (object)cam != null && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, cam.farClipPlane))
+			if (!Input.GetMouseButtonDown(0))
 			{
-				foreach (Component c in hit.collider.gameObject.components.ToArray())
+				return;
+			}
+			List<Camera> cameras = new List<Camera>();
+			foreach (GameObject go in SceneObjects())
+			{
+				Camera c = go.camera;
+				if (go.active && (object)c != null && c.enabled)
 				{
-					MonoBehaviour mb = c as MonoBehaviour;
-					if ((object)mb != null && mb.enabled && !mb.destroyed)
+					cameras.Add(c);
+				}
+			}
+			cameras.Sort((a, b) => b.depth.CompareTo(a.depth));
+			foreach (Camera cam in cameras)
+			{
+				RaycastHit hit;
+				if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, cam.farClipPlane))
+				{
+					foreach (Component c in hit.collider.gameObject.components.ToArray())
 					{
-						Message(mb, "OnMouseDown");
+						MonoBehaviour mb = c as MonoBehaviour;
+						if ((object)mb != null && mb.enabled && !mb.destroyed)
+						{
+							Message(mb, "OnMouseDown");
+						}
 					}
+					return;
 				}
 			}
 		}

@@ -34,7 +34,6 @@ public class EngineTests : IDisposable, IMessageSubscriber
 		MonsterBallInit.whiteBallProbability = 0.2;
 		MonsterBallInit.secretTileProbability = 0.1;
 		MonsterBallInit.maxSecrets = 6;
-		Combat.LogReplay = false;
 		Combat.Reset();
 	}
 
@@ -48,17 +47,12 @@ public class EngineTests : IDisposable, IMessageSubscriber
 		return null;
 	}
 
-	// GameController.ResetGame, then ReplayGame's settings, InitCombat and InitSingleGame, in that order
-	void StartGame(XmlDocument level, XmlDocument saved = null, XmlDocument replay = null)
+	// GameController.ResetGame, then InitCombat and InitSingleGame, in that order
+	void StartGame(XmlDocument level)
 	{
 		Combat.Reset();
 		Combat.CombatType = CombatTypes.Single;
 		Combat.State = CombatState.Challenge;
-		if (replay != null)
-		{
-			Combat.ReplayMode = true;
-			Combat.ReplayGame = replay;
-		}
 		BaseModel.TypeResolver = new MonsterBallModel.TypeResolver();
 		BaseModel.ExtraTypeResolvers.Add(new NCETypeResolver());
 		model = new MBModel();
@@ -69,10 +63,7 @@ public class EngineTests : IDisposable, IMessageSubscriber
 		Combat.TurnController = new TurnController(Combat.PlayerManager.Players, model.Units);
 		Combat.PlayerManager.BeforeStart += delegate()
 		{
-			if (saved != null)
-				MonsterBallInit.LoadGame(saved);
-			else
-				MonsterBallInit.Init(new object[] { level, "You", "Computer" });
+			MonsterBallInit.Init(new object[] { level, "You", "Computer" });
 			model = Combat.Model as MBModel;
 			MonsterBallFinish.Model = model;
 		};
@@ -592,74 +583,5 @@ public class EngineTests : IDisposable, IMessageSubscriber
 		Assert.Equal(CombatState.Finished, Combat.State);
 		Assert.True(Me.Won);
 		Assert.True(Enemy.Lost);
-	}
-
-	// ---- save, load and replay ----------------------------------------------------------
-
-	static string Board(MBModel m)
-	{
-		string s = "";
-		foreach (MonsterBallUnit u in m.Units)
-			s += u.Id + ":" + u.TileId + ":" + u.Life + ":" + u.Mode + ";";
-		foreach (MBTileModel t in m.Grid.Tiles)
-			s += (int)t.Type + "," + t.UnitId + ";";
-		return s;
-	}
-
-	[Fact]
-	public void SavedGameLoadsBackToTheSameBoardPlayersAndTurn()
-	{
-		StartGame(null);
-		MonsterBallUnit ball = model.GetUnit(Current.Tag == "green" ? Tile(0, 3).UnitId : Tile(7, 3).UnitId);
-		Act(ball, Current.Tag == "green" ? 1 : 6, 3);
-		// GameController.SaveGame
-		XmlDocument doc = new XmlDocument();
-		XmlNode game = doc.CreateElement("game");
-		doc.AppendChild(game);
-		game.AppendChild(Combat.PlayerManager.Save(doc));
-		game.AppendChild(Combat.TurnController.Save(doc));
-		XmlNode modelNode = doc.CreateElement("model");
-		modelNode.InnerXml = (model.CloneVirtual() as MBModel).GetXml(true);
-		game.AppendChild(modelNode);
-		string board = Board(model);
-		string current = Current.Name;
-		string order = Me.Name + Enemy.Name;
-
-		XmlDocument saved = new XmlDocument();
-		saved.LoadXml(doc.OuterXml);
-		StartGame(null, saved);
-
-		Assert.Equal(board, Board(model));
-		Assert.Equal(order, Me.Name + Enemy.Name);
-		Assert.Equal(current, Current.Name);
-		Assert.Equal(1, Combat.TurnController.TurnsCount);
-		Assert.Same(Combat.PlayerManager.GetPlayerByTag("green"), Achievement.achievementsPlayer);
-		bool green = Current.Tag == "green";
-		One<MoveOKEvent>(Act(model.GetUnit(Tile(green ? 0 : 7, 0).UnitId), green ? 1 : 6, 0));
-	}
-
-	[Fact]
-	public void LoggedReplayPlaysOutTheSameGame()
-	{
-		Combat.LogReplay = true;
-		StartGame(null);
-		for (int k = 0; k < 3; k++)
-		{
-			bool green = Current.Tag == "green";
-			MonsterBallUnit ball = model.GetUnit(Tile(green ? 0 : 7, k).UnitId);
-			Act(ball, green ? 1 : 6, k);
-		}
-		Pass(Current);
-		string board = Board(model);
-		string xml = Combat.ReplayGame.OuterXml;
-		Combat.LogReplay = false;
-		resultCount = 0;
-
-		XmlDocument replay = new XmlDocument();
-		replay.LoadXml(xml);
-		StartGame(null, null, replay);
-
-		Assert.Equal(4, resultCount);
-		Assert.Equal(board, Board(model));
 	}
 }

@@ -104,6 +104,7 @@ public class GuiTests : IDisposable
 		Obj("ScreenPosition", null).tag = "ScreenPosition";
 		GameObject cam = Obj("GUICamera", null, typeof(Camera));
 		guiCamera = cam.camera;
+		guiCamera.depth = 1f;
 		GameObject lg = Obj("logo", cam);
 		lg.active = false;
 		logo = lg.AddComponent<Logo>();
@@ -734,8 +735,7 @@ public class GuiTests : IDisposable
 		Assert.Contains("OpenURL: http://www.game-store.example/?buy=osx&v=none", log.ToString());
 		On(GUIScreens.MainMenu);
 
-		At(GUIScreens.MainMenu, "quit").SendMessage("OnMouseDown");
-		EngineHost.RunFor(1.2f);
+		Open(At(GUIScreens.MainMenu, "quit"));
 		On(GUIScreens.DemoPopupMenu);
 		GameObject back = At(GUIScreens.DemoPopupMenu, "back").gameObject;
 		Assert.False(back.active);

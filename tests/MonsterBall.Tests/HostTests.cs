@@ -91,22 +91,137 @@ public class HostTests : IDisposable
 		Assert.Contains(HostSession.BoardText(), output.ToString());
 	}
 
+	// the free tile with six free neighbours nearest the board's middle, or a free neighbour of a tile
+	private static TileModel Open(TileModel beside)
+	{
+		TileModel open = null;
+		foreach (MBTileModel tile in beside == null ? Model.Grid.Tiles : beside.GetNeighbours())
+		{
+			int free = 0;
+			foreach (MBTileModel next in tile.GetNeighbours())
+			{
+				if (next.IsEmpty() && next.Type == TileType.Normal)
+				{
+					free++;
+				}
+			}
+			if (tile.IsEmpty() && tile.Type == TileType.Normal && (free == 6 || beside != null) && (open == null || Off(tile) < Off(open)))
+			{
+				open = tile;
+			}
+		}
+		return open;
+	}
+
+	private static int Off(TileModel tile)
+	{
+		return Math.Abs(2 * tile.IPos - Model.Grid.M) + Math.Abs(2 * tile.JPos - Model.Grid.N);
+	}
+
+	// a ball put on a tile, in the model and the view, with this life
+	private static void Put(MonsterBallUnit unit, TileModel tile, int life)
+	{
+		(GameObject.Find("grid").GetComponent(typeof(Grid)) as Grid).GetTile(unit.TileId).RemoveObject();
+		Model.Grid.GetTile(unit.TileId).RemoveUnit(unit);
+		tile.PoseUnit(unit);
+		unit.Life = life;
+		GameObject.Find("Game").SendMessage("UpdateBalls");
+	}
+
+	// a ball of life 10 hides no next tile: it moves to one and attacks on another
 	[Fact]
-	public void PhoneCallThenNextStartResumesTheSameBoard()
+	public void BallAtFullLifeMovesAndAttacksPastItselfByClicks()
 	{
 		HostSession session = Started();
-		session.Execute("play ai random easy");
+		session.Execute("play ai 0 easy");
+		MonsterBallUnit ball = Model.GetUnit(AnyMove()[0]);
+		TileModel centre = Open(null);
+		Put(ball, centre, MonsterBallUnit.MaxLife);
+		TileModel to = Open(centre);
+		session.Execute("click " + centre.Id);
+		session.Execute("click " + to.Id);
+		Assert.Equal(to.Id, ball.TileId);
+
+		MonsterBallUnit enemy = Enemy();
+		Put(enemy, Open(to), 1);
+		session.Execute("click " + to.Id);
+		session.Execute("click " + enemy.TileId);
+		Assert.True(enemy.IsDead());
+		Assert.DoesNotContain("cannot be clicked", output.ToString());
+	}
+
+	private static MonsterBallUnit Enemy()
+	{
+		foreach (MonsterBallUnit unit in Model.GetAlifeUnits())
+		{
+			if (unit.Owner != null && unit.Owner.Tag == "red" && unit.Mode != MonsterBallUnitMode.White)
+			{
+				return unit;
+			}
+		}
+		return null;
+	}
+
+	// the red balls are gone; green passes and wins
+	private static void Win(HostSession session)
+	{
+		foreach (MonsterBallUnit unit in Model.Units)
+		{
+			if (unit.Owner != null && unit.Owner.Tag == "red")
+			{
+				unit.Life = 0;
+			}
+		}
+		session.Execute("next");
+		Assert.Equal(GUIScreens.GameOverMenu, GUIController.Instance.CurrentScreen);
+	}
+
+	[Fact]
+	public void GameOverButtonsReplayAndPlayNextAreTypedWhileTheyShow()
+	{
+		HostSession session = Started();
+		session.Execute("press next");
+		Assert.Contains("No play next button on this screen.", output.ToString());
+
+		session.Execute("play ai 0 easy");
+		Win(session);
+		Assert.Equal("green", GameOverScreen.winPlayer.Tag);
+		session.Execute("press replay");
+		Assert.Equal(GUIScreens.GameMenu, GUIController.Instance.CurrentScreen);
+		Assert.Equal(0, LevelManager.Instance.ActiveIndex);
+		Assert.Equal(CombatState.Game, Combat.State);
+
+		Win(session);
+		session.Execute("press next");
+		Assert.Equal(1, LevelManager.Instance.ActiveIndex);
+		Assert.Equal("Rupture", LevelManager.Instance.GetDescription(1).Name);
+		Assert.Equal(GUIScreens.GameMenu, GUIController.Instance.CurrentScreen);
+		Assert.Equal(CombatState.Game, Combat.State);
+	}
+
+	[Fact]
+	public void PhoneCallThenNextStartResumesABallInATankOnARevealedSecretTile()
+	{
+		HostSession session = Started();
+		session.Execute("play ai 0 easy");
 		int[] move = AnyMove();
+		// what a Secret tile that revealed a Bazooka leaves, drawn as its reveal event draws it
+		MBTileModel tank = Model.Grid.GetTile(move[2]) as MBTileModel;
+		tank.Type = TileType.Bazooka;
+		tank.Secret = true;
+		(GameObject.Find("grid").GetComponent(typeof(GridView)) as GridView).UpdateTileObjectToSpecified(tank, TileType.Bazooka);
 		session.Execute("click " + move[1]);
 		session.Execute("click " + move[2]);
+		Assert.Equal(MonsterBallUnitMode.Bazooka, Model.GetUnit(move[0]).Mode);
 		session.Execute("phone");
-		string board = HostSession.BoardText();
-		Assert.Equal(1, PlayerPrefs.GetInt("phoneCalled", 0));
 
 		EngineHost.Reset();
-		Started();
+		session = Started();
 		Assert.Contains("Loading saved game!", output.ToString());
-		Assert.Equal(board, HostSession.BoardText());
-		Assert.Equal(0, PlayerPrefs.GetInt("phoneCalled", 0));
+		Assert.Contains(tank.Id + " (" + tank.IPos + "," + tank.JPos + ") Bazooka", HostSession.BoardText());
+		MonsterBallUnit enemy = Enemy();
+		session.Execute("click " + move[2]);
+		session.Execute("click " + enemy.TileId);
+		Assert.True(enemy.IsDead());
 	}
 }

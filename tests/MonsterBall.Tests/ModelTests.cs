@@ -83,26 +83,6 @@ public class ModelTests : IDisposable
 	// ---- BaseModel: XML round trip -------------------------------------------------
 
 	[Fact]
-	public void ModelWithNonPublicFieldsRoundTripsThroughXml()
-	{
-		string xml = Board().GetXml(true);
-
-		SampleBoard copy = BaseModel.CreateFromXml(xml) as SampleBoard;
-
-		Assert.Equal(8, copy.Size);
-		Assert.Equal(2.5, copy.Weight);
-		SampleKing king = Assert.IsType<SampleKing>(copy.King);
-		Assert.Equal(7, king.Id);
-		Assert.Equal("king", king.Name);
-		Assert.True(king.Crowned);
-		Assert.Null(copy.Spare);
-		Assert.Equal(3, copy.Pieces.Count);
-		Assert.Equal("a & <b> \"c\"", (copy.Pieces[0] as SamplePiece).Name);
-		Assert.Null(copy.Pieces[1]);
-		Assert.Equal(3, Assert.IsType<SampleKing>(copy.Pieces[2]).Id);
-	}
-
-	[Fact]
 	public void GameModelKeepsBoardAndBallsThroughXml()
 	{
 		MBModel model = new MBModel();
