@@ -41,6 +41,8 @@ public class GameTests : IDisposable
 		GameController.Mode = PlayerMode.AI;
 		Combat.LogReplay = false;
 		EngineHost.LogWriter = Console.Out;
+		// the game menus of this test's scenes leave the achievements' queue
+		MessageBrockerSystem.MessageBroker.Instance.RemoveAllSubscribers("AchievementReachedMessages");
 		Directory.SetCurrentDirectory(oldDir);
 		Directory.Delete(dir, true);
 	}
@@ -242,11 +244,12 @@ public class GameTests : IDisposable
 		}
 	}
 
+	// a ball of the player's with a free tile next to it
 	private MonsterBallUnit PlayerBall()
 	{
 		foreach (MonsterBallUnit unit in Model.GetAlifeUnitsForPlayer(GameController.RealPlayer))
 		{
-			if (unit.TileId != -1)
+			if (unit.TileId != -1 && FreeNeighbour(unit) != null)
 			{
 				return unit;
 			}

@@ -64,6 +64,8 @@ public class GuiTests : IDisposable
 		GUIController.DefaultScreen = GUIScreens.None;
 		GameOverScreen.firstPlayer = GameOverScreen.secondPlayer = GameOverScreen.winPlayer = null;
 		GameOverScreen.draw = false;
+		// the game menus of this test's scenes leave the achievements' queue
+		MessageBroker.Instance.RemoveAllSubscribers("AchievementReachedMessages");
 		if (oldQueues != null)
 		{
 			repository.SetValue(null, oldRepository);

@@ -25,6 +25,8 @@ public class HostTests : IDisposable
 		GUIController.DestroyInstance();
 		EngineHost.LogWriter = Console.Out;
 		File.Delete(prefs);
+		// the game menus of this test's scenes leave the achievements' queue
+		MessageBrockerSystem.MessageBroker.Instance.RemoveAllSubscribers("AchievementReachedMessages");
 	}
 
 	private static MBModel Model
@@ -128,6 +130,16 @@ public class HostTests : IDisposable
 		GameObject.Find("Game").SendMessage("UpdateBalls");
 	}
 
+	// this ball at this life and every other at 1, so that the computer can neither eat nor burst it
+	private static void Strongest(MonsterBallUnit ball, int life)
+	{
+		foreach (MonsterBallUnit unit in Model.GetAlifeUnits())
+		{
+			unit.Life = unit == ball ? life : 1;
+		}
+		GameObject.Find("Game").SendMessage("UpdateBalls");
+	}
+
 	// a ball of life 10 hides no next tile: it moves to one and attacks on another
 	[Fact]
 	public void BallAtFullLifeMovesAndAttacksPastItselfByClicks()
@@ -137,6 +149,7 @@ public class HostTests : IDisposable
 		MonsterBallUnit ball = Model.GetUnit(AnyMove()[0]);
 		TileModel centre = Open(null);
 		Put(ball, centre, MonsterBallUnit.MaxLife);
+		Strongest(ball, MonsterBallUnit.MaxLife);
 		TileModel to = Open(centre);
 		session.Execute("click " + centre.Id);
 		session.Execute("click " + to.Id);
@@ -154,7 +167,7 @@ public class HostTests : IDisposable
 	{
 		foreach (MonsterBallUnit unit in Model.GetAlifeUnits())
 		{
-			if (unit.Owner != null && unit.Owner.Tag == "red" && unit.Mode != MonsterBallUnitMode.White)
+			if (unit.Owner != null && unit.Owner.Tag == "red" && unit.Mode == MonsterBallUnitMode.Normal)
 			{
 				return unit;
 			}
@@ -205,6 +218,7 @@ public class HostTests : IDisposable
 		HostSession session = Started();
 		session.Execute("play ai 0 easy");
 		int[] move = AnyMove();
+		Strongest(Model.GetUnit(move[0]), 6);
 		// what a Secret tile that revealed a Bazooka leaves, drawn as its reveal event draws it
 		MBTileModel tank = Model.Grid.GetTile(move[2]) as MBTileModel;
 		tank.Type = TileType.Bazooka;

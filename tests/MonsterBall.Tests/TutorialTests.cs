@@ -46,6 +46,8 @@ public class TutorialTests : IDisposable
 		MessageBroker.Instance.Enabled = false;
 		GameController.Mode = PlayerMode.AI;
 		GameController.NextTurnDisabled = false;
+		// the game menus of this test's scenes leave the achievements' queue
+		MessageBroker.Instance.RemoveAllSubscribers("AchievementReachedMessages");
 		File.Delete(prefs);
 	}
 
