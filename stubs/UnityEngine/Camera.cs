@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Camera (Unity 3): nothing is rendered; it maps screen points to world rays and points
-// (perspective or orthographic). Camera.main is the first enabled camera on an active object tagged "MainCamera".
+// (perspective or orthographic). Camera.main is the first of allCameras tagged "MainCamera".
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -17,15 +18,32 @@ namespace UnityEngine
 		{
 			get
 			{
-				foreach (GameObject go in EngineHost.SceneObjects())
+				foreach (Camera c in allCameras)
 				{
-					Camera c = go.camera;
-					if (go.active && go.tag == "MainCamera" && (object)c != null && c.enabled)
+					if (c.gameObject.tag == "MainCamera")
 					{
 						return c;
 					}
 				}
 				return null;
+			}
+		}
+
+		// the enabled cameras on active objects
+		public static Camera[] allCameras
+		{
+			get
+			{
+				List<Camera> cameras = new List<Camera>();
+				foreach (GameObject go in EngineHost.SceneObjects())
+				{
+					Camera c = go.camera;
+					if (go.active && (object)c != null && c.enabled)
+					{
+						cameras.Add(c);
+					}
+				}
+				return cameras.ToArray();
 			}
 		}
 

@@ -144,16 +144,8 @@ namespace UnityEngine
 			{
 				return;
 			}
-			List<Camera> cameras = new List<Camera>();
-			foreach (GameObject go in SceneObjects())
-			{
-				Camera c = go.camera;
-				if (go.active && (object)c != null && c.enabled)
-				{
-					cameras.Add(c);
-				}
-			}
-			cameras.Sort((a, b) => b.depth.CompareTo(a.depth));
+			Camera[] cameras = Camera.allCameras;
+			Array.Sort(cameras, (a, b) => b.depth.CompareTo(a.depth));
 			foreach (Camera cam in cameras)
 			{
 				RaycastHit hit;

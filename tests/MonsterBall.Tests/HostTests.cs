@@ -120,13 +120,12 @@ public class HostTests : IDisposable
 		return Math.Abs(2 * tile.IPos - Model.Grid.M) + Math.Abs(2 * tile.JPos - Model.Grid.N);
 	}
 
-	// a ball put on a tile, in the model and the view, with this life
-	private static void Put(MonsterBallUnit unit, TileModel tile, int life)
+	// a ball put on a tile, in the model and the view
+	private static void Put(MonsterBallUnit unit, TileModel tile)
 	{
 		(GameObject.Find("grid").GetComponent(typeof(Grid)) as Grid).GetTile(unit.TileId).RemoveObject();
 		Model.Grid.GetTile(unit.TileId).RemoveUnit(unit);
 		tile.PoseUnit(unit);
-		unit.Life = life;
 		GameObject.Find("Game").SendMessage("UpdateBalls");
 	}
 
@@ -148,15 +147,16 @@ public class HostTests : IDisposable
 		session.Execute("play ai 0 easy");
 		MonsterBallUnit ball = Model.GetUnit(AnyMove()[0]);
 		TileModel centre = Open(null);
-		Put(ball, centre, MonsterBallUnit.MaxLife);
+		Put(ball, centre);
 		Strongest(ball, MonsterBallUnit.MaxLife);
 		TileModel to = Open(centre);
 		session.Execute("click " + centre.Id);
 		session.Execute("click " + to.Id);
 		Assert.Equal(to.Id, ball.TileId);
 
+		// a red ball, of life 1 since Strongest, next to it
 		MonsterBallUnit enemy = Enemy();
-		Put(enemy, Open(to), 1);
+		Put(enemy, Open(to));
 		session.Execute("click " + to.Id);
 		session.Execute("click " + enemy.TileId);
 		Assert.True(enemy.IsDead());
