@@ -248,6 +248,7 @@ public class BallView : MonoBehaviour, IUnityEventHandler
         if (bazookaMesh != null)
         {
             bazookaMesh.SendMessage("StopControl");
+            bazookaMesh = null;
         }
     }
 
@@ -446,7 +447,7 @@ public class BallView : MonoBehaviour, IUnityEventHandler
                 }
                 break;
             case BallStates.StartAttack:
-                if (!thisAnimation.IsPlaying("eat_takeoff"))
+                if (!thisAnimation.IsPlaying("eat_takeoff") && !thisAnimation.IsPlaying("merge_takeoff"))
                 {
                     state.ApplyTransition(BallTransitions.StartAttackDone);
                 }

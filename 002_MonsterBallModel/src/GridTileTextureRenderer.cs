@@ -34,6 +34,7 @@ public class GridTileTextureRenderer : MonoBehaviour, GridTileRenderer {
 		tileTransform.position = tilePoint;
 		float s = scale*2;
 		tileTransform.localScale = new Vector3(s,s,s);
+		tileTransform.rotation = Quaternion.identity;
 		tileTransform.Rotate(Vector3.up * (90-angle));
 		if(state.stateMeshObject != null) {
 			if(stateMesh != null) Destroy(stateMesh);

@@ -518,7 +518,7 @@ public class TutorialManager : MonoBehaviour
 	
 	private void CheckBoard0Scene1()
 	{
-		if(GameController.Mode == PlayerMode.Tutorial && boardNumber == 0 && sceneNumber == 1 && cameraRot && cameraPan && cameraZoom)
+		if(GameController.Mode == PlayerMode.Tutorial && currentBoard == 0 && currentScene == 1 && cameraRot && cameraPan && cameraZoom)
 		{
 			sceneNumber = 0;
 			boardNumber ++;
@@ -571,8 +571,7 @@ public class TutorialManager : MonoBehaviour
 			reinit = true;
 			StartCoroutine(Failure());
 		}
-		
-		if(model.GetAlifeUnitsForPlayer(players[1]).Count == 0)
+		else if(model.GetAlifeUnitsForPlayer(players[1]).Count == 0)
 		{
 			sceneNumber = 0;
 			boardNumber = 2;

@@ -191,6 +191,20 @@ public class AITests : IDisposable
 	}
 
 	[Fact]
+	public void HardComputerInATankFiresAtTheBiggerOfTwoBalls()
+	{
+		AIBoard board = new AIBoard(1, 8, "0:Bazooka", "r0:5 g3:2 g6:7", false);
+		board.Ball(0).Mode = MonsterBallUnitMode.Bazooka;
+		BasePlan plan = new MonsterBallSimplePlan();
+		Computer(board, plan, AIDifficulty.Hard);
+		for (int i = 0; i < 20; i++)
+		{
+			BazookaAction shot = Assert.IsType<BazookaAction>(plan.MakeDecision().Action);
+			Assert.Same(board.Ball(6), shot.Defender);
+		}
+	}
+
+	[Fact]
 	public void ThreatenedBallDoesNotFleeIntoAnOwnFortressBall()
 	{
 		// green 4 can eat red 2; the red ball next to it is a fortress, which no ball can merge into

@@ -145,6 +145,21 @@ public class AchievementTests : IDisposable, IMessageSubscriber
 	}
 
 	[Fact]
+	public void AKillStreakCutByANewGameIsKept()
+	{
+		AIBoard board = new AIBoard(1, 12, "", "g0:2 r1:1 r2:1 r3:1 r4:1 r11:1", true);
+		for (int i = 0; i < 4; i++)
+		{
+			board.TurnOf(board.Green);
+			board.Attack(i, i + 1);
+		}
+		new AIBoard(1, 4, "", "g0:5 r1:3", true);
+
+		Assert.Equal(4, PlayerPrefs.GetInt("killstreaktracker_longestkillstreak", -1));
+		Assert.Equal(Achievement.Level.Bronze, Level("MBKILLSPREE"));
+	}
+
+	[Fact]
 	public void InfectingEnemyBallsCountsInfectingOwnDoesNot()
 	{
 		PlayerPrefs.SetInt("infectiontracker_infections", 3);

@@ -252,6 +252,24 @@ public class EngineTests : IDisposable, IMessageSubscriber
 		Assert.Equal(2, Enemy.AP);
 	}
 
+	[Fact]
+	public void WithTurnsByBallTheNextPlayerStartsWithItsFirstLivingBall()
+	{
+		EmptyBoard();
+		Combat.TurnController.UsePlayerAP = false;
+		Ball(Me, 0, 0, 3);
+		MonsterBallUnit dead = Ball(Enemy, 7, 7, 3);
+		MonsterBallUnit alive = Ball(Enemy, 5, 5, 3);
+		Tile(7, 7).RemoveUnit(dead);
+		dead.KillUnit();
+		Go();
+
+		Pass(Me);
+		Act(alive, 5, 4);
+
+		Assert.Equal(Id(Tile(5, 4)), alive.TileId);
+	}
+
 	// ---- attacks ----------------------------------------------------------------------
 
 	[Theory]
@@ -350,6 +368,25 @@ public class EngineTests : IDisposable, IMessageSubscriber
 			Assert.Equal(1, Tile(3, 3).Distance(model.Grid.GetTile(u.TileId)));
 		}
 		Assert.Equal(tileAfter, Tile(3, 3).Type);
+	}
+
+	[Fact]
+	public void SplitOnAFullBoardLeavesTheSecondBallOnTheSplitTile()
+	{
+		EmptyBoard();
+		MonsterBallUnit ball = Ball(Me, 3, 2, 6);
+		Tile(7, 7).Type = TileType.Fortress;
+		Ball(Enemy, 7, 7, 2).Mode = MonsterBallUnitMode.Fortress;
+		Tile(3, 3).Type = TileType.Split;
+		foreach (MBTileModel t in model.Grid.Tiles)
+			if (t.IsEmpty() && t != Tile(3, 3))
+				Ball(Me, t.IPos, t.JPos, 1);
+		Go();
+
+		One<UnitSplittedEvent>(Act(ball, 3, 3));
+
+		Assert.Equal(Id(Tile(3, 2)), ball.TileId);
+		Assert.Equal(3, model.GetUnit(Tile(3, 3).UnitId).Life);
 	}
 
 	[Fact]

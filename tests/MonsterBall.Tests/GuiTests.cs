@@ -225,12 +225,18 @@ public class GuiTests : IDisposable
 		EngineHost.RunFor(1.2f);
 	}
 
-	// a left click at the screen point where the GUI camera sees the world point
-	void Click(Vector3 world)
+	// the mouse at the screen point where the GUI camera sees the world point
+	void Point(Vector3 world)
 	{
 		Vector3 p = guiCamera.transform.InverseTransformPoint(world);
 		float tan = (float)Math.Tan(guiCamera.fieldOfView * 0.5f * Mathf.Deg2Rad);
 		EngineHost.SetMousePosition((p.x / (p.z * tan * guiCamera.aspect) + 1) * 0.5f * UnityEngine.Screen.width, (p.y / (p.z * tan) + 1) * 0.5f * UnityEngine.Screen.height);
+	}
+
+	// a left click there
+	void Click(Vector3 world)
+	{
+		Point(world);
 		EngineHost.PressMouseButton(0);
 		EngineHost.Step();
 		EngineHost.ReleaseMouseButton(0);
@@ -522,6 +528,27 @@ public class GuiTests : IDisposable
 		EngineHost.RunFor(1f);
 		Assert.Equal("Hunger Strike", TextAt(p, "NameText"));
 		Assert.Equal("Bronze at 1 wins", TextAt(p, "NextLevelRequirement"));
+	}
+
+	[Fact]
+	public void ATooltipLeftAsSoonAsItShowsIsRemoved()
+	{
+		GameObject options = Screen(GUIScreens.OptionsMenu);
+		GoToScreen credits = Link(options, "credits", 0, GUIScreens.OptionsMenu, GUIScreens.CreditsMenu);
+		GameObject tip = Prefab("tip", typeof(ToolTip));
+		tip.GetComponent<ToolTip>().toolTipText = Text(tip, "text");
+		tip.GetComponent<ToolTip>().toolTipBG = Obj("bg", tip, typeof(Renderer));
+		credits.toolTipPrefab = tip;
+		credits.toolTipEnabled = true;
+		Screen(GUIScreens.CreditsMenu);
+		StartGui(GUIScreens.OptionsMenu);
+
+		Point(At(GUIScreens.OptionsMenu, "credits").position);
+		Assert.True(RunUntil(() => GameObject.Find("tip(Clone)") != null, 100));
+		EngineHost.SetMousePosition(0, 0);
+		EngineHost.RunFor(1f);
+
+		Assert.Null(GameObject.Find("tip(Clone)"));
 	}
 
 	// ---- the game ----

@@ -93,6 +93,28 @@ public class HostTests : IDisposable
 		Assert.Contains(HostSession.BoardText(), output.ToString());
 	}
 
+	// on a board laid at another angle, selecting a ball redraws its tile and the tiles it can go to: they keep
+	// facing the same way
+	[Fact]
+	public void TilesRedrawnOnASelectionKeepTheirTurn()
+	{
+		HostSession session = Started();
+		(GameObject.Find("grid").GetComponent(typeof(Grid)) as Grid).angle = 30f;
+		session.Execute("play ai 0 easy");
+		Transform tiles = GameObject.Find("TileContainer").transform;
+		Vector3[] before = new Vector3[tiles.childCount];
+		for (int i = 0; i < before.Length; i++)
+		{
+			before[i] = tiles.GetChild(i).eulerAngles;
+		}
+		session.Execute("click " + AnyMove()[1]);
+		session.Execute("wait 1");
+		for (int i = 0; i < before.Length; i++)
+		{
+			Assert.True(Vector3.Distance(before[i], tiles.GetChild(i).eulerAngles) < 0.01f, "tile " + i + " turned");
+		}
+	}
+
 	// the free tile with six free neighbours nearest the board's middle, or a free neighbour of a tile
 	private static TileModel Open(TileModel beside)
 	{

@@ -40,7 +40,14 @@ public class SampleBoard : BaseModel
 	public double Weight { get { return weight; } set { weight = value; } }
 	public SamplePiece King { get { return king; } set { king = value; } }
 	public SamplePiece Spare { get { return spare; } }
-	public ArrayList Pieces { get { return pieces; } }
+	public ArrayList Pieces { get { return pieces; } set { pieces = value; } }
+}
+
+// a type that is no model, named in a received root
+public class SampleNotAModel
+{
+	public static int Made;
+	public SampleNotAModel() { Made++; }
 }
 
 public class ModelTests : IDisposable
@@ -133,6 +140,32 @@ public class ModelTests : IDisposable
 		other.Synchronize("<root type=\"SampleBoard\">" + updates + "</root>");
 		Assert.Equal(10, other.Size);
 		Assert.Equal(2.5, other.Weight);
+	}
+
+	[Fact]
+	public void FieldsSubmodelsAndArraysThatBecomeNullAreSent()
+	{
+		SampleBoard board = Board();
+		SampleBoard other = BaseModel.CreateFromXml(board.GetXml(true)) as SampleBoard;
+		board.StartTracking();
+		(board.Pieces[0] as SamplePiece).Name = null;
+		board.King = null;
+		board.EndTracking();
+		other.Synchronize("<root type=\"SampleBoard\">" + board.GetUpdates(false) + "</root>");
+		Assert.Null(other.King);
+		Assert.Equal("", (other.Pieces[0] as SamplePiece).Name);
+
+		board.Pieces = null;
+		board.EndTracking();
+		other.Synchronize("<root type=\"SampleBoard\">" + board.GetUpdates(false) + "</root>");
+		Assert.Null(other.Pieces);
+	}
+
+	[Fact]
+	public void ARootNamingNoModelTypeMakesNothing()
+	{
+		Assert.Null(BaseModel.CreateFromXml("<root type=\"SampleNotAModel\"></root>"));
+		Assert.Equal(0, SampleNotAModel.Made);
 	}
 
 	// ---- MessageBroker ---------------------------------------------------------------

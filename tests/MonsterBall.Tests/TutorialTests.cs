@@ -340,8 +340,13 @@ public class TutorialTests : IDisposable
 		EngineHost.RunFor(5f);
 		Assert.Equal("g7@2,2", Balls());
 		Assert.Equal("Selecting and moving balls", Header);
+		// camera moves before the camera step count for nothing there
+		Drag(0);
+		Zoom();
+		Drag(1);
 		Move(2, 2, 1, 1);
 		Assert.Equal("g7@1,1", Balls());
+		Zoom();
 
 		// the camera step passes once the view is panned, zoomed and rotated
 		Until("Camera Movement");

@@ -57,6 +57,10 @@ namespace AchievementsSystem
 				}
 				numCurrentKillStreak = 0;
 			} else if(msg.MessageType == Message.Type.GameRestart){
+				if(numCurrentKillStreak > numLongestStreak){
+					numLongestStreak = numCurrentKillStreak;
+					PersistTrackerData();
+				}
 				numCurrentKillStreak = 0;
 			}
 			return CalculateCurrentLevel();

@@ -53,7 +53,10 @@ namespace ActiveModel
 			string t = root.Attributes.GetNamedItem("type").Value;
 			BaseModel model = CreateInstanceOfType(t);
 			
-			model.Synchronize(xmlText);
+			if (model != null)
+			{
+				model.Synchronize(xmlText);
+			}
 			
 			return model;
 		}
@@ -75,7 +78,7 @@ namespace ActiveModel
 				foreach(ITypeResolver resolver in extraTypeResolvers)
 				{
 					classType = resolver.ResolveType(stype);
-					if (classType != null)
+					if (classType != null && typeof(BaseModel).IsAssignableFrom(classType))
 					{
 						// got it! make the class, return it and return!
 						return Activator.CreateInstance(classType) as BaseModel;
@@ -88,7 +91,11 @@ namespace ActiveModel
 				return null;
 			}
 			
-			// if we actually resolved it, return it...
+			// if we actually resolved it, return it - only a model is made out of the received type...
+			if (!typeof(BaseModel).IsAssignableFrom(classType))
+			{
+				return null;
+			}
 			return Activator.CreateInstance(classType) as BaseModel;
 		}
 
@@ -258,7 +265,10 @@ namespace ActiveModel
 			{				
 				// get the appropriate fieldnode
 				FieldInfo field = classType.GetField(fieldNode.Attributes["name"].Value, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-				SetFieldValue(field, fieldNode.Attributes["value"].Value);
+				if (field != null)
+				{
+					SetFieldValue(field, fieldNode.Attributes["value"].Value);
+				}
 			}
 			
 			XmlNodeList modelNodes = node.SelectNodes("./model");
@@ -266,7 +276,10 @@ namespace ActiveModel
 			foreach(XmlNode modelNode in modelNodes)
 			{	
 				FieldInfo field = classType.GetField(modelNode.Attributes["name"].Value, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-				SetModelValue(field, modelNode);
+				if (field != null)
+				{
+					SetModelValue(field, modelNode);
+				}
 			}
 
 			XmlNodeList arrayNodes = node.SelectNodes("./array");
@@ -274,7 +287,10 @@ namespace ActiveModel
 			foreach(XmlNode arrayNode in arrayNodes)
 			{	
 				FieldInfo field = classType.GetField(arrayNode.Attributes["name"].Value, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-				SetArrayValue(field, arrayNode);
+				if (field != null)
+				{
+					SetArrayValue(field, arrayNode);
+				}
 			}
 		}
 		
@@ -333,7 +349,10 @@ namespace ActiveModel
 				o = oo as BaseModel;
 			}
 			
-			o.SynchronizeNode(node);
+			if (o != null)
+			{
+				o.SynchronizeNode(node);
+			}
 			return o;
 		}
 

@@ -109,7 +109,7 @@ namespace ActiveModel
 
 		private void SetValueChangedState(object val)
 		{
-			if (val.ToString() != value.ToString())
+			if (Convert.ToString(val) != Convert.ToString(value))
 			{
 				changed = true;
 			}
@@ -182,7 +182,7 @@ namespace ActiveModel
 			}
 			else if (type == ModelValueType.Model)
 			{
-				if (content != "")
+				if (content != "" || value == null)
 				{
 					return openTag+content+closeTag;
 				}
@@ -193,7 +193,7 @@ namespace ActiveModel
 			}
 			else if (type == ModelValueType.Array)
 			{
-				if (content != "" || ArrayIsEmpty())
+				if (content != "" || ArrayIsEmpty() || value == null)
 				{
 					return openTag+content+closeTag;
 				}

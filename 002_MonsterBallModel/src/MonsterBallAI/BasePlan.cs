@@ -11,6 +11,8 @@ namespace MonsterBallAI
         private MBAI ai;
         protected ArrayList tasks;
         protected ArrayList assignments;
+        // one generator for every pick: two made in a row from the clock can share a seed
+        private static Random random = new Random();
 
         protected BasePlan()
         {
@@ -69,7 +71,7 @@ namespace MonsterBallAI
         }
         private Decision ChoseAssignment(int minValue, int maxValue)
         {
-            Random ran = new Random();
+            Random ran = random;
             int number = ran.Next(minValue, maxValue + 1);
             TaskAssignment first = ChoseAssignmentByNumber(number);
             return RandomlyPickAssignment(first);
@@ -105,7 +107,7 @@ namespace MonsterBallAI
                     assignmentsWithTheSameScore.Add(assignment);
                 }
             }
-            Random ran = new Random();
+            Random ran = random;
             int x = ran.Next(0, assignmentsWithTheSameScore.Count);
             return (((TaskAssignment)assignmentsWithTheSameScore[x])).GetDecision();
         }

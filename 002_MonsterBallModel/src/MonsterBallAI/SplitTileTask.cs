@@ -67,7 +67,7 @@ namespace MonsterBallAI
 			
 			if (AIHelper.EnemyUnitsCount > AIHelper.MyUnitsCount)
 			{
-				result += (AIHelper.EnemyUnitsCount - AIHelper.MyUnitsCount) / 4; 
+				result += (AIHelper.EnemyUnitsCount - AIHelper.MyUnitsCount) / 4.0; 
 			}
 			
 			countDistance = true;

@@ -55,6 +55,8 @@ namespace MonsterBallAI
 			
 			if (unit.Mode == MonsterBallUnitMode.Bazooka)
 			{
+				// the rocket flies there: no distance to count
+				countDistance = false;
 				double result = 0.0;
 				result = 2.0 + taskTarget.Unit.Life / 10.0;
 				if (taskTarget.Unit.Mode ==  MonsterBallUnitMode.Bazooka)

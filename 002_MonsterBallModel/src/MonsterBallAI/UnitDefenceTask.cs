@@ -125,6 +125,7 @@ namespace MonsterBallAI
 						if (AIHelper.BothBallsAreKilled(resultBallLife, enemy.Life))
 						{
 							priority = 0.5 + (AIHelper.MyUnitsCount - AIHelper.EnemyUnitsCount + 1) / 2.0;
+							return true;
 						}
 					}
 				}
@@ -191,7 +192,7 @@ namespace MonsterBallAI
 						return true;
 					}
 					
-					if (AIHelper.UnitCanKillEnemyAndStayAlife(enemy, myUnit) && AIHelper.CanReach(enemy, myUnit))
+					if (AIHelper.UnitCanKillEnemyAndStayAlife(unit, myUnit) && AIHelper.CanReach(unit, myUnit))
 					{
 						return true;
 					}

@@ -49,7 +49,7 @@ namespace	MonsterBallModel
 			{
 				ArrayList units = new ArrayList( );
 				MBModel model = Combat.Model as MBModel;
-				string[] ids = explodedUnits.Split( '_' );
+				string[] ids = explodedUnits.Split( new char[] { '_' }, StringSplitOptions.RemoveEmptyEntries );
 				foreach ( string id in ids )
 				{
 					units.Add( model.GetUnit( Convert.ToInt32( id ) ) );

@@ -277,7 +277,7 @@ public static class MBActionHelper
     private static void UnitAction(MBModel model, MonsterBallUnit unit, MBTileModel tile, ArrayList resultEvents)
     {
         MBTileModel ballTile = model.Grid.GetTile(unit.TileId) as MBTileModel;
-        if ((object)ballTile == (object)tile)
+        if ((object)ballTile == (object)tile || tile == null)
             return;
         if (tile.IsEmpty())
         {

@@ -79,7 +79,7 @@ namespace MonsterBallModel
             {
 				xmldoc = args[0] as XmlDocument;
                 // load offline players names
-                if (Combat.CombatType == CombatTypes.Offline && args.Length > 1)
+                if (Combat.CombatType == CombatTypes.Offline && args.Length > 2)
                 {
                     player1Name = (string)args[1];
                     player2Name = (string)args[2];

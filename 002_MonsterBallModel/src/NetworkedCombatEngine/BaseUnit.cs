@@ -80,7 +80,7 @@ namespace NetworkedCombatEngine
 
 		public int PersonalAP
 		{
-			get { return this.AP; }
+			get { return this.ap; }
 			set { APSetter(value, false); }
 		}
 		
@@ -105,7 +105,7 @@ namespace NetworkedCombatEngine
 			if(this.IsDead())
 				return;
 
-			int oldAP=this.AP;
+			int oldAP=removePalyerAP ? this.AP : this.PersonalAP;
 			if(val <= oldAP)
 			{
 				this.ap=val;

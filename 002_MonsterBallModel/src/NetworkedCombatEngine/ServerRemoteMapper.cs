@@ -15,7 +15,8 @@ namespace NetworkedCombatEngine
 
 		private void ServerRemovePlayer(Hashtable args)
 		{
-			Combat.PlayerManager.RemovePlayer(Convert.ToInt32(GetInt(args["id"])));
+			if(Combat.OwnerId == GetInt(args["_ufrom"]) || GetInt(args["id"]) == GetInt(args["_ufrom"]))
+				Combat.PlayerManager.RemovePlayer(Convert.ToInt32(GetInt(args["id"])));
 		}
 
 		private void ServerStartTheGame(Hashtable args)

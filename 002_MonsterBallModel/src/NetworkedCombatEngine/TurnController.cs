@@ -341,7 +341,8 @@ namespace NetworkedCombatEngine
 			Player newPlayer=GetCurrentPlayer();
 
 			ResetPlayerAP(newPlayer, true);
-			unitTurn=0;
+			unitTurn=-1;
+			SwitchToNextUnit();
 
 			CallFinishTurnEvent(oldPlayer, newPlayer, forced);
 
