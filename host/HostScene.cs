@@ -119,7 +119,7 @@ public static class HostScene
 		GameObject set = EngineHost.CreatePrefab("Screens");
 		set.transform.position = ScreensPosition;
 		AddScreen(set, GUIScreens.ExpiredMenu, 0);
-		BuildGameMenu(AddScreen(set, GUIScreens.GameMenu, 1));
+		GameMenu game = BuildGameMenu(AddScreen(set, GUIScreens.GameMenu, 1));
 		BuildGameOverMenu(AddScreen(set, GUIScreens.GameOverMenu, 2));
 		BuildMainMenu(AddScreen(set, GUIScreens.MainMenu, 3));
 		// its Awake opens the achievements (AchievementScreen.cs:24), as the scene's screen does at start
@@ -127,6 +127,16 @@ public static class HostScene
 		// where the game-over screen's back button leads (GameOverScreen.cs:113)
 		GameObject popup = AddScreen(set, GUIScreens.DemoPopupMenu, 5);
 		(popup.AddComponent(typeof(DemoPopupMenu)) as DemoPopupMenu).backButton = Shown(Part("backButton", popup));
+		// where the game screen's end-game button leads: its exit button ends the game, its back button resumes it
+		GameObject exit = AddScreen(set, GUIScreens.ExitMenu, 6);
+		ExitMenu exitMenu = exit.AddComponent(typeof(ExitMenu)) as ExitMenu;
+		GameObject exitButton = Shown(Part("exitButton", exit));
+		exitMenu.exitButton = exitButton.AddComponent(typeof(GoToScreen)) as GoToScreen;
+		exitMenu.exitButton.currentScreen = GUIScreens.ExitMenu;
+		(exitButton.AddComponent(typeof(ExitButton)) as ExitButton).gameMenu = game;
+		GoToScreen resume = Shown(Part("backButton", exit)).AddComponent(typeof(GoToScreen)) as GoToScreen;
+		resume.currentScreen = GUIScreens.ExitMenu;
+		resume.screen = GUIScreens.GameMenu;
 		return set;
 	}
 
@@ -141,7 +151,7 @@ public static class HostScene
 	}
 
 	// GameMenu's public fields (GameMenu.cs:8-18); the GUI camera looks along +x from (-1,0,0) of the screen
-	private static void BuildGameMenu(GameObject screen)
+	private static GameMenu BuildGameMenu(GameObject screen)
 	{
 		GameMenu menu = screen.AddComponent(typeof(GameMenu)) as GameMenu;
 		menu.gameGUI = Part("gameGUI", screen);
@@ -185,6 +195,7 @@ public static class HostScene
 		Text(Part("Level", popup), "achievement level");
 		popup.AddComponent(typeof(AchievementPopup));
 		menu.achievementPopupPrefab = popup;
+		return menu;
 	}
 
 	// MainMenu's public fields (MainMenu.cs:6-17): where the tutorial ends; it also asks the news server

@@ -27,6 +27,7 @@ public class HostSession
 		"  click <tile id> | click <i>,<j>               click a tile, or the ball on it\n" +
 		"  next                                          the next-turn button\n" +
 		"  press next|replay|back                        the game-over screen's play next, replay and back\n" +
+		"  press end | press exit|back                   the game's end-game button; the exit screen's exit and back\n" +
 		"  cam pan|zoom|rotate                           move the camera (drag, wheel, right drag)\n" +
 		"  wait <seconds>                                let the game run\n" +
 		"  board                                         print the board\n" +
@@ -285,8 +286,8 @@ public class HostSession
 		Settle();
 	}
 
-	// a game-over button, pressed as a click does: the button's own message, as GUIButton (ButtonClicked) and
-	// GoToScreen send it while the GUI is Ready
+	// a button of the game, exit or game-over screen, pressed as a click does: the button's own message, as
+	// GUIButton (ButtonClicked) and GoToScreen (OnMouseDownEvent) send it while the GUI is Ready
 	private void Press(string[] words)
 	{
 		GameOverScreen over = UnityEngine.Object.FindObjectOfType(typeof(GameOverScreen)) as GameOverScreen;
@@ -296,12 +297,21 @@ public class HostSession
 		{
 			button = name == "next" ? over.playNextButton : (name == "replay" ? over.replayButton : (name == "back" ? over.backButton : null));
 		}
+		else if (ScreenReady() && GUIController.Instance.CurrentScreen == GUIScreens.GameMenu && name == "end")
+		{
+			button = (UnityEngine.Object.FindObjectOfType(typeof(GameMenu)) as GameMenu).endGameButton.gameObject;
+		}
+		else if (ScreenReady() && GUIController.Instance.CurrentScreen == GUIScreens.ExitMenu)
+		{
+			ExitMenu exit = UnityEngine.Object.FindObjectOfType(typeof(ExitMenu)) as ExitMenu;
+			button = name == "exit" ? exit.exitButton.gameObject : (name == "back" ? exit.transform.Find("backButton").gameObject : null);
+		}
 		if (button == null || !button.active)
 		{
 			output.WriteLine("No " + (name == "next" ? "play next" : name) + " button on this screen.");
 			return;
 		}
-		button.SendMessage(name == "back" ? "OnMouseDownEvent" : "ButtonClicked");
+		button.SendMessage(button.GetComponent(typeof(GoToScreen)) != null ? "OnMouseDownEvent" : "ButtonClicked");
 		RunUntil(GameStarted, 10f);
 		Settle();
 	}

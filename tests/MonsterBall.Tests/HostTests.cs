@@ -235,6 +235,24 @@ public class HostTests : IDisposable
 	}
 
 	[Fact]
+	public void EndGameButtonOpensTheExitScreenThatGoesBackOrEndsTheGame()
+	{
+		HostSession session = Started();
+		session.Execute("play ai 0 easy");
+		session.Execute("press end");
+		Assert.Equal(GUIScreens.ExitMenu, GUIController.Instance.CurrentScreen);
+		session.Execute("press back");
+		Assert.Equal(GUIScreens.GameMenu, GUIController.Instance.CurrentScreen);
+		Assert.Equal(CombatState.Game, Combat.State);
+
+		session.Execute("press end");
+		session.Execute("press exit");
+		Assert.Equal(GUIScreens.DemoPopupMenu, GUIController.Instance.CurrentScreen);
+		Assert.Contains("Cleanup called!", output.ToString());
+		Assert.NotEqual(CombatState.Game, Combat.State);
+	}
+
+	[Fact]
 	public void PhoneCallThenNextStartResumesABallInATankOnARevealedSecretTile()
 	{
 		HostSession session = Started();
