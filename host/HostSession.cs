@@ -293,15 +293,16 @@ public class HostSession
 		GameOverScreen over = UnityEngine.Object.FindObjectOfType(typeof(GameOverScreen)) as GameOverScreen;
 		string name = words.Length > 1 ? words[1] : "";
 		GameObject button = null;
-		if (over != null && ScreenReady() && GUIController.Instance.CurrentScreen == GUIScreens.GameOverMenu)
+		GUIScreens screen = ScreenReady() ? GUIController.Instance.CurrentScreen : GUIScreens.None;
+		if (over != null && screen == GUIScreens.GameOverMenu)
 		{
 			button = name == "next" ? over.playNextButton : (name == "replay" ? over.replayButton : (name == "back" ? over.backButton : null));
 		}
-		else if (ScreenReady() && GUIController.Instance.CurrentScreen == GUIScreens.GameMenu && name == "end")
+		else if (screen == GUIScreens.GameMenu && name == "end")
 		{
 			button = (UnityEngine.Object.FindObjectOfType(typeof(GameMenu)) as GameMenu).endGameButton.gameObject;
 		}
-		else if (ScreenReady() && GUIController.Instance.CurrentScreen == GUIScreens.ExitMenu)
+		else if (screen == GUIScreens.ExitMenu)
 		{
 			ExitMenu exit = UnityEngine.Object.FindObjectOfType(typeof(ExitMenu)) as ExitMenu;
 			button = name == "exit" ? exit.exitButton.gameObject : (name == "back" ? exit.transform.Find("backButton").gameObject : null);
