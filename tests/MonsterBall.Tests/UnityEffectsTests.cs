@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The effect scripts (001_part and the scene's effects), each run on the engine stand-in from an object that carries it.
+// The effect scripts (Explosion, ExplosionScript, ParticleLayer, Rocket and the scene's effects), each run on the engine stand-in from an object that carries it.
 public class UnityEffectsTests : IDisposable
 {
 	private readonly string prefs = Path.Combine(Path.GetTempPath(), "mb-effects-" + Guid.NewGuid() + ".txt");
