@@ -2,7 +2,7 @@ using System;
 
 using NetworkedCombatEngine;
 using AStar;
-using Xml;
+using System.Xml;
 
 namespace MonsterBallModel
 {	
@@ -32,30 +32,30 @@ namespace MonsterBallModel
         /// Нахождение равнопромежуточных значений параметров.
         /// </summary>
 		public static float[] GetRandomValues(int n, float sum, float min, float max) {
-            System.Random seg = new System.Random();
+            System.Random random = new System.Random();
             float[] values = new float[n];          // массив результата
             float[] prob = new float[n];            // массив вероятностей
             for(int i = 0; i < n; i++) {
                 values[i] = min;                    // в каждой переменной - минимум
-                prob[i] = Convert.ToSingle(seg.NextDouble()) * (END_WEIGHT - START_WEIGHT) + START_WEIGHT;
+                prob[i] = Convert.ToSingle(random.NextDouble()) * (END_WEIGHT - START_WEIGHT) + START_WEIGHT;
             }
             
             float rest = sum;                       // оставшаяся сумма
             float step = sum / POINTS;              // размер сегмента по вероятности
-            bool flag = false;                      // хотя бы одна перемнная меньше максимума
+            bool anyBelowMax = false;               // хотя бы одна перемнная меньше максимума
             while (rest > step) {
-                flag = false;
+                anyBelowMax = false;
                 for (int i = 0; i < n; i++) {
                     if (values[i] <= max - step) {
-                        flag = true;                // нашлась хотя бы одна перемнная меньше максимума
-                        if (Convert.ToSingle(seg.NextDouble()) < prob[i])
+                        anyBelowMax = true;         // нашлась хотя бы одна перемнная меньше максимума
+                        if (Convert.ToSingle(random.NextDouble()) < prob[i])
 						{
                             values[i] += step;          // увеличиваем переменную
                             rest -= step;               // уменьшаем оставшуюся сумму
                         }
                     }
                 }
-                if (flag == false) {
+                if (anyBelowMax == false) {
                     break;
                 }
             }

@@ -5,7 +5,6 @@ using SmartFoxClientAPI.Data;
 using System.Collections;
 using System;
 using ActiveModel;
-using Xml;
 
 namespace MonsterBallModel
 {	
@@ -189,8 +188,7 @@ namespace MonsterBallModel
                     }
                 }
             }
-            double r = rnd.NextDouble();
-            if (r >= 0.5 && TestMode == false) {
+            if (rnd.NextDouble() >= 0.5 && TestMode == false) {
                 Combat.PlayerManager.AddPlayer(players[1]);
                 Combat.PlayerManager.AddPlayer(players[0]);
             } else {
