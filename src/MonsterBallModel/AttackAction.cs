@@ -237,7 +237,7 @@ namespace MonsterBallModel
             {
                 if (!ActionResolver.VirtualMode)
                 {                   
-                    MessageBroker.Instance.SendMessage("GameActionMessages", new Message(attacker.Owner, 6, AchievementsSystem.KillType.EatSmallerBall));
+                    MessageBroker.Instance.SendMessage("GameActionMessages", new Message(attacker.Owner, Message.Type.Kill, AchievementsSystem.KillType.EatSmallerBall));
 
                     if (MBActionHelper.SplitActivated)
                     {                        
@@ -245,7 +245,7 @@ namespace MonsterBallModel
                         if (MBActionHelper.SplitKillsCount >= 2)
                         {
                             MBActionHelper.SplitKillsCount = 0;
-                            MessageBroker.Instance.SendMessage("GameActionMessages", new Message(attacker.Owner, 6, AchievementsSystem.KillType.DoubleCloneKill));
+                            MessageBroker.Instance.SendMessage("GameActionMessages", new Message(attacker.Owner, Message.Type.Kill, AchievementsSystem.KillType.DoubleCloneKill));
                         }
                     }
                 }
@@ -261,7 +261,7 @@ namespace MonsterBallModel
             else if (defender.Mode == MonsterBallUnitMode.White)
             {                
                 if (!ActionResolver.VirtualMode)
-                    MessageBroker.Instance.SendMessage("GameActionMessages", new Message(attacker.Owner, 6, AchievementsSystem.KillType.EatPhantomBall));
+                    MessageBroker.Instance.SendMessage("GameActionMessages", new Message(attacker.Owner, Message.Type.Kill, AchievementsSystem.KillType.EatPhantomBall));
 
                 if (overgrow > AttackAction.MaxOvergrow)
                 {   
@@ -307,7 +307,7 @@ namespace MonsterBallModel
                 defenderTile.RemoveUnit(defender);
                 if (!ActionResolver.VirtualMode)
                 {
-                    MessageBroker.Instance.SendMessage("GameActionMessages", new Message(attacker.Owner, 6, AchievementsSystem.KillType.RuptureBiggerBall));
+                    MessageBroker.Instance.SendMessage("GameActionMessages", new Message(attacker.Owner, Message.Type.Kill, AchievementsSystem.KillType.RuptureBiggerBall));
                     resultEvents.Add(new UnitRuptureEvent(defender));
                 }
             }
@@ -316,7 +316,7 @@ namespace MonsterBallModel
                 if (prevAttIsSick && !defender.IsSick())
                 {
                     MBActionHelper.MakeBallSick(mbModel, defender, resultEvents);
-                    MessageBroker.Instance.SendMessage("GameActionMessages", new Message(attacker.Owner, 8, defender.Owner));
+                    MessageBroker.Instance.SendMessage("GameActionMessages", new Message(attacker.Owner, Message.Type.Infection, defender.Owner));
                 }
             }
         }

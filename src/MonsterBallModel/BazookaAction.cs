@@ -101,7 +101,7 @@ namespace MonsterBallModel
 
                     if (defender.Mode != MonsterBallUnitMode.Fortress)
                     {
-                        MessageBrockerSystem.MessageBroker.Instance.SendMessage("GameActionMessages", new MessageBrockerSystem.Message(attacker.Owner, 6, AchievementsSystem.KillType.Bazooka));
+                        MessageBrockerSystem.MessageBroker.Instance.SendMessage("GameActionMessages", new MessageBrockerSystem.Message(attacker.Owner, MessageBrockerSystem.Message.Type.Kill, AchievementsSystem.KillType.Bazooka));
                         resultEvents.Add(new UnitRuptureEvent(defender));
                     }
                 }

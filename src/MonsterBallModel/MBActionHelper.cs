@@ -277,7 +277,7 @@ public static class MBActionHelper
     private static void UnitAction(MBModel model, MonsterBallUnit unit, MBTileModel tile, ArrayList resultEvents)
     {
         MBTileModel ballTile = model.Grid.GetTile(unit.TileId) as MBTileModel;
-        if ((object)ballTile == (object)tile || tile == null)
+        if (ballTile == tile || tile == null)
             return;
         if (tile.IsEmpty())
         {
@@ -387,7 +387,7 @@ public static class MBActionHelper
             unitToExplode.KillUnit();
             if (!NetworkedCombatEngine.Combat.ActionResolver.VirtualMode && unitToExplode.OwnerId != unit.OwnerId)
             {
-			    MessageBrockerSystem.MessageBroker.Instance.SendMessage("GameActionMessages", new MessageBrockerSystem.Message(unit.Owner, 6, KillType.MissileKill));
+			    MessageBrockerSystem.MessageBroker.Instance.SendMessage("GameActionMessages", new MessageBrockerSystem.Message(unit.Owner, MessageBrockerSystem.Message.Type.Kill, KillType.MissileKill));
             }
         }
         if (!NetworkedCombatEngine.Combat.ActionResolver.VirtualMode)
@@ -506,7 +506,7 @@ public static class MBActionHelper
                         MakeBallSick(model, nearbyUnit, resultEvents);
                         if (!NetworkedCombatEngine.Combat.ActionResolver.VirtualMode)
                         {
-			                MessageBrockerSystem.MessageBroker.Instance.SendMessage("GameActionMessages", new MessageBrockerSystem.Message(sickUnit.Owner, 8, nearbyUnit.Owner));
+			                MessageBrockerSystem.MessageBroker.Instance.SendMessage("GameActionMessages", new MessageBrockerSystem.Message(sickUnit.Owner, MessageBrockerSystem.Message.Type.Infection, nearbyUnit.Owner));
                         }
                     }
                 }
@@ -661,7 +661,7 @@ public static class MBActionHelper
         }
         if (logToServer && !NetworkedCombatEngine.Combat.ActionResolver.VirtualMode)
         {
-		    MessageBrockerSystem.MessageBroker.Instance.SendMessage("GameActionMessages", new MessageBrockerSystem.Message(unit.Owner, 7, targetTile.Type));
+		    MessageBrockerSystem.MessageBroker.Instance.SendMessage("GameActionMessages", new MessageBrockerSystem.Message(unit.Owner, MessageBrockerSystem.Message.Type.SpecialTileActivated, targetTile.Type));
         }
     }
     
@@ -687,7 +687,7 @@ public static class MBActionHelper
         int type = -1;
         while (!Enum.IsDefined(typeof(DemoTileType), type))
         {    // enum for demo is not continious, so we need that
-            type = random.Next((int)TileTypeValues.SpecialTilesStart, 11);
+            type = random.Next((int)TileTypeValues.SpecialTilesStart, (int)TileType.Secret);
         }        
         return (TileType)type;
     }

@@ -19,7 +19,7 @@ namespace MonsterBallModel
 			get { return (TileType)type; } 
 			set { 
 				type = (int)value; 
-				if (type == 0) {
+				if (type == (int)TileType.Normal) {
 					Secret = false;
 				}
 			} 

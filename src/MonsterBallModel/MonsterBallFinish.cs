@@ -81,10 +81,10 @@ namespace MonsterBallModel
         /// <summary>
         /// An enemy ball on the base wins the game for its owner.
         /// </summary>
-        private static void CheckBase(TileModel b) {
-            if (b != null && !b.IsEmpty()) {
-                MonsterBallUnit unit = model.GetUnit(b.UnitId);
-                if (unit.Mode != MonsterBallUnitMode.White && unit.Owner.Tag != b.Tag) {
+        private static void CheckBase(TileModel baseTile) {
+            if (baseTile != null && !baseTile.IsEmpty()) {
+                MonsterBallUnit unit = model.GetUnit(baseTile.UnitId);
+                if (unit.Mode != MonsterBallUnitMode.White && unit.Owner.Tag != baseTile.Tag) {
                     Combat.State = CombatState.Finished;
                     Combat.PlayerManager.SetPlayerWon(unit.OwnerId);
                     foreach (Player pl in Combat.PlayerManager.Players) {

@@ -43,47 +43,47 @@ public class MoveAction : NetworkedCombatEngine.BaseAction, NetworkedCombatEngin
         tileId = tile.Id;    
     }    
 
-    public static ArrayList CalculatePath(NetworkedCombatEngine.TileModel t1, NetworkedCombatEngine.TileModel t2, MBModel model)
+    public static ArrayList CalculatePath(NetworkedCombatEngine.TileModel startTile, NetworkedCombatEngine.TileModel goalTile, MBModel model)
     {
         AStar.AStar engine = MonsterBallHelper.Astar;
-        HexNode hn2 = new HexNode(t2, model.Grid, null, null, 0);
-        HexNode hn1 = new HexNode(t1, model.Grid, null, hn2, 0);
-        engine.FindPath(hn1, hn2);
+        HexNode goalNode = new HexNode(goalTile, model.Grid, null, null, 0);
+        HexNode startNode = new HexNode(startTile, model.Grid, null, goalNode, 0);
+        engine.FindPath(startNode, goalNode);
         return engine.Solution;
     }
     
     // apath is nodes path, we need points path
     public static ArrayList GetPoints(ArrayList apath)
     {
-        ArrayList str = new ArrayList();
+        ArrayList points = new ArrayList();
         for (int i = 1; i < apath.Count; i++)
         {
             HexNode hn = apath[i] as HexNode;
             MovePoint point = new MovePoint();
             point.TileId = hn.Tile.Id;
-            str.Add(point);
+            points.Add(point);
         }
-        return str;
+        return points;
     }
     
     public static ArrayList GetPointsExceptLast(ArrayList apath)
     {
-        ArrayList str = GetPoints(apath);
-        str.RemoveAt(str.Count - 1);
-        return str;
+        ArrayList points = GetPoints(apath);
+        points.RemoveAt(points.Count - 1);
+        return points;
     }
     
     public static ArrayList GetRevertedPoints(ArrayList apath)
     {
-        ArrayList str = new ArrayList();
+        ArrayList points = new ArrayList();
         for (int i = apath.Count - 2; i >= 0; i--)
         {
             HexNode hn = apath[i] as HexNode;
             MovePoint point = new MovePoint();
             point.TileId = hn.Tile.Id;
-            str.Add(point);
+            points.Add(point);
         }
-        return str;
+        return points;
     }
 
     private void SetVirtualTiles()
