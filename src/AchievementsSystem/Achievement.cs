@@ -46,7 +46,7 @@ namespace AchievementsSystem
 			Level newLevel = tracker.ProcessMessage(msg);
 			if(newLevel != this.currentLevel) {
 				this.currentLevel = newLevel;
-				MessageBroker.Instance.SendMessage("AchievementReachedMessages", new Message(this, 10, null));
+				MessageBroker.Instance.SendMessage("AchievementReachedMessages", new Message(this, (int)AchievementMessage.AchievementReached, null));
 			}
 		}
 	}

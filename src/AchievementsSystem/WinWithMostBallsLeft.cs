@@ -35,14 +35,14 @@ namespace AchievementsSystem
 			ArrayList messageTypes = new ArrayList();
 			
 			// this one only cares about when the player wins
-			messageTypes.Add(2);
+			messageTypes.Add(Message.Type.GameWon);
 				
 			return messageTypes;
 		}
 		
 		public Achievement.Level ProcessMessage(Message msg)
 		{
-			if (msg.MessageType == 2)
+			if (msg.MessageType == Message.Type.GameWon)
 			{
 				int numBallsLeft = (int)((Hashtable)msg.MessageObject)["count"];
 				

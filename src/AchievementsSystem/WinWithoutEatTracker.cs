@@ -38,14 +38,14 @@ namespace AchievementsSystem
 			// declare that this tracker can process a given number of messages...
 			ArrayList messageTypes = new ArrayList();
 			
-			// counts a win - 2
-			messageTypes.Add(2);
+			// counts a win
+			messageTypes.Add(Message.Type.GameWon);
 				
-			// resets the eaten state - 0
-			messageTypes.Add(0);
+			// resets the eaten state
+			messageTypes.Add(Message.Type.GameRestart);
 			
-			// marks the player as eaten - 6
-			messageTypes.Add(6);
+			// marks the player as eaten
+			messageTypes.Add(Message.Type.Kill);
 				
 			return messageTypes;
 		}
@@ -54,7 +54,7 @@ namespace AchievementsSystem
 		
 		public Achievement.Level ProcessMessage(Message msg)
 		{
-			if (msg.MessageType == 2)
+			if (msg.MessageType == Message.Type.GameWon)
 			{
 				if (!hasEaten)
 				{
@@ -62,13 +62,13 @@ namespace AchievementsSystem
 					PersistTrackerData();
 				}				
 			}
-			else if (msg.MessageType == 0)
+			else if (msg.MessageType == Message.Type.GameRestart)
 			{
 				hasEaten = false;
 			}
-			else if (msg.MessageType == 6)
+			else if (msg.MessageType == Message.Type.Kill)
 			{
-				if ((int)msg.MessageObject == 0)
+				if ((KillType)msg.MessageObject == KillType.EatSmallerBall)
 				{
 					hasEaten = true;
 				}

@@ -32,17 +32,13 @@ namespace MonsterBallAI
         protected void GeneratePossibleAssignments()
         {
             assignments = new ArrayList();
-            MonsterBallUnit myUnit;
             foreach (MonsterBallUnit unit in AIHelper.MyUnits)
             {
-                myUnit = (MonsterBallUnit)unit;
-                UnitTask task;
-                foreach (UnitTask currenTask in tasks)
+                foreach (UnitTask task in tasks)
                 {
-                    task = (UnitTask)currenTask;
-                    if (task.IsSuitable(myUnit))
+                    if (task.IsSuitable(unit))
                     {
-                        assignments.Add(new TaskAssignment(task, myUnit));
+                        assignments.Add(new TaskAssignment(task, unit));
                     }
                 }
             }
@@ -71,8 +67,7 @@ namespace MonsterBallAI
         }
         private Decision ChoseAssignment(int minValue, int maxValue)
         {
-            Random ran = random;
-            int number = ran.Next(minValue, maxValue + 1);
+            int number = random.Next(minValue, maxValue + 1);
             TaskAssignment first = ChoseAssignmentByNumber(number);
             return RandomlyPickAssignment(first);
         }
@@ -98,17 +93,14 @@ namespace MonsterBallAI
         {
             ArrayList assignmentsWithTheSameScore = new ArrayList();
             assignmentsWithTheSameScore.Add(first);
-            TaskAssignment assignment;
-            foreach (TaskAssignment currentAssignment in assignments)
+            foreach (TaskAssignment assignment in assignments)
             {
-                assignment = (TaskAssignment)currentAssignment;
                 if (assignment != first && first.Score == assignment.Score)
                 {
                     assignmentsWithTheSameScore.Add(assignment);
                 }
             }
-            Random ran = random;
-            int x = ran.Next(0, assignmentsWithTheSameScore.Count);
+            int x = random.Next(0, assignmentsWithTheSameScore.Count);
             return (((TaskAssignment)assignmentsWithTheSameScore[x])).GetDecision();
         }
 

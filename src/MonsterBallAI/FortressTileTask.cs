@@ -13,8 +13,8 @@ namespace MonsterBallAI
 			
 			if (!target.Tile.IsEmpty())
 			{
-				MonsterBallUnit myUnit = AIHelper.AI.Model.GetUnit(target.Tile.UnitId);
-				if (myUnit.Mode != MonsterBallUnitMode.White)
+				MonsterBallUnit tileUnit = AIHelper.AI.Model.GetUnit(target.Tile.UnitId);
+				if (tileUnit.Mode != MonsterBallUnitMode.White)
 				{
 					valid = false;
 					return;

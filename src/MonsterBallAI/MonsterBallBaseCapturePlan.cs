@@ -65,7 +65,7 @@ namespace MonsterBallAI
                     MBTileModel tile = AI.Model.Grid.GetTile(unit.TileId) as MonsterBallModel.MBTileModel;
                     if (tile.Type != TileType.Explode)
                     {
-                        tasks.Add(new WhiteBallTask(new Target((MonsterBallModel.MonsterBallUnit)unit)));
+                        tasks.Add(new WhiteBallTask(new Target(unit)));
                         break;
                     }
                 }

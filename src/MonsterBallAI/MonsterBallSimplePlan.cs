@@ -51,7 +51,7 @@ namespace MonsterBallAI
                     MBTileModel tile = AI.Model.Grid.GetTile(unit.TileId) as MonsterBallModel.MBTileModel;
                     if (tile.Type != TileType.Explode)
                     {
-                        tasks.Add(new WhiteBallTask(new Target((MonsterBallModel.MonsterBallUnit)unit)));
+                        tasks.Add(new WhiteBallTask(new Target(unit)));
                         break;
                     }
                 }
@@ -107,7 +107,7 @@ namespace MonsterBallAI
         {
             foreach (MonsterBallUnit unit in AIHelper.MyUnits)
             {
-                tasks.Add(new UnitMergeTask(new Target((MonsterBallModel.MonsterBallUnit)unit)));
+                tasks.Add(new UnitMergeTask(new Target(unit)));
             }
         }
 

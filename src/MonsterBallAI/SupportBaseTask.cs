@@ -38,11 +38,11 @@ namespace MonsterBallAI
 			TileModel[] near = AIHelper.GetTilesInRange(AIHelper.myBase, 1);
 			int count = 1;
 			
-			foreach (TileModel tle in near)
+			foreach (TileModel nearTile in near)
 			{
-				if (!tle.IsEmpty())
+				if (!nearTile.IsEmpty())
 				{
-					MonsterBallUnit unit = model.GetUnit(tle.UnitId);
+					MonsterBallUnit unit = model.GetUnit(nearTile.UnitId);
 					if (unit.OwnerId == AIHelper.AI.Player.Id)
 					{
 						count++;

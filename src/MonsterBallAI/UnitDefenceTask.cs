@@ -78,15 +78,15 @@ namespace MonsterBallAI
 			TileModel tile = model.Grid.GetTile(unit.TileId);
 			TileModel[] near = AIHelper.GetTilesInRange(tile, 2);
 			ArrayList safeTiles = new ArrayList();
-			ArrayList prs = new ArrayList();
+			ArrayList safePriorities = new ArrayList();
 			
-			foreach (MBTileModel tmp in near)
+			foreach (MBTileModel nearTile in near)
 			{
 				double priority = 0.0;
-				if (IsSafeTile(tmp, unit, taskTarget.Unit, out priority))
+				if (IsSafeTile(nearTile, unit, taskTarget.Unit, out priority))
 				{
-					safeTiles.Add(tmp);
-					prs.Add(priority);
+					safeTiles.Add(nearTile);
+					safePriorities.Add(priority);
 				}
 			}
 			
@@ -95,7 +95,7 @@ namespace MonsterBallAI
 			for (int i = 0; i < safeTiles.Count; i++)
 			{
 				result[i] = (MBTileModel)safeTiles[i];
-				priorityResult[i] = (double)prs[i];
+				priorityResult[i] = (double)safePriorities[i];
 			}
             Array.Sort(priorityResult, result, new PriorityComparer());
             priorities = priorityResult;
@@ -113,14 +113,14 @@ namespace MonsterBallAI
 				if ((myUnit.Mode == MonsterBallUnitMode.White || myUnit.OwnerId == AIHelper.AI.Player.Id) && myUnit.Mode != MonsterBallUnitMode.Fortress)
 				{
 					int resultBallLife;
-					bool finishLife;
-					AIHelper.GetMergeResult(unit, myUnit, out resultBallLife, out finishLife);
+					bool doubled;
+					AIHelper.GetMergeResult(unit, myUnit, out resultBallLife, out doubled);
 					if (AIHelper.FirstBallKillsSecond(resultBallLife, enemy.Life))
 					{
-						priority = 1.0 + (AIHelper.MyUnitsCount - AIHelper.EnemyUnitsCount + (finishLife ? 1 : 0)) / 2.0;
+						priority = 1.0 + (AIHelper.MyUnitsCount - AIHelper.EnemyUnitsCount + (doubled ? 1 : 0)) / 2.0;
 						return true;
 					}
-					else if (finishLife)
+					else if (doubled)
 					{
 						if (AIHelper.BothBallsAreKilled(resultBallLife, enemy.Life))
 						{
@@ -177,11 +177,11 @@ namespace MonsterBallAI
 			MBModel model = AIHelper.AI.Model;
 			TileModel[] near = AIHelper.GetTilesInRange(tile, 2);
 			
-			foreach (TileModel untyped in near)
+			foreach (TileModel nearTile in near)
 			{
-				if (!untyped.IsEmpty())
+				if (!nearTile.IsEmpty())
 				{
-					MonsterBallUnit unit = model.GetUnit(untyped.UnitId);
+					MonsterBallUnit unit = model.GetUnit(nearTile.UnitId);
 					if (unit.Mode == MonsterBallUnitMode.White || unit.OwnerId == AIHelper.AI.Player.Id)
 					{
 						continue;

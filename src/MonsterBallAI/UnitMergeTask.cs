@@ -64,18 +64,18 @@ namespace MonsterBallAI
 			modifier = 0.0;
 			int life1 = unit1.Life;
 			int resultBallLife;
-			bool finishHome;
+			bool doubled;
 			
 			MBTileModel unitTile = AIHelper.AI.Model.Grid.GetTile(unit2.TileId) as MBTileModel;
 			
-			AIHelper.GetMergeResult(unit1, unit2, out resultBallLife, out finishHome);
+			AIHelper.GetMergeResult(unit1, unit2, out resultBallLife, out doubled);
 			
 			if (Math.Abs(resultBallLife - life1) <= 1)
 			{
 				return false;
 			}
 			
-			if (finishHome == false && AIHelper.MyUnitsCount == 2 && AIHelper.EnemyUnitsCount > 1)
+			if (doubled == false && AIHelper.MyUnitsCount == 2 && AIHelper.EnemyUnitsCount > 1)
 			{
 				return false;
 			}
@@ -89,7 +89,7 @@ namespace MonsterBallAI
 			else if (offset == 0)
 			{
 				modifier = 1.0;
-				if (finishHome)
+				if (doubled)
 				{
 					modifier = 1.5;
 				}
@@ -107,7 +107,7 @@ namespace MonsterBallAI
 				modifier = 0.0;
 			}
 			
-			modifier += (AIHelper.MyUnitsCount - AIHelper.EnemyUnitsCount + (finishHome ? 1 : 0)) / 2.0;
+			modifier += (AIHelper.MyUnitsCount - AIHelper.EnemyUnitsCount + (doubled ? 1 : 0)) / 2.0;
 			
 			return true;
 	    }
