@@ -43,9 +43,7 @@ public class GridTile : MonoBehaviour {
 	
 	public void Redraw() {
 		// Only draw actual tile if not disabled and not disabled tile type
-		bool ts = state.disabledState;
-		int ty = tileModel.Type;
-		if(!ts && ty != disabledType) tileRenderer.DrawTile(tilePosition, angle, scale, dencity, width, tileDescriptor, state);
+		if(!state.disabledState && tileModel.Type != disabledType) tileRenderer.DrawTile(tilePosition, angle, scale, dencity, width, tileDescriptor, state);
 		else tileRenderer.ClearTile();
 	}
 	

@@ -623,8 +623,8 @@ public class TutorialManager : MonoBehaviour
 			
 				for(int i = 0; i < 5; i ++)
 				{
-					model.Grid.GetTile(i,0).Type = 2;
-					model.Grid.GetTile(0,i).Type = 2;
+					model.Grid.GetTile(i,0).Type = (int)TileType.Obstacle;
+					model.Grid.GetTile(0,i).Type = (int)TileType.Obstacle;
 				}
 			
 				GameController.NextTurnDisabled = true;
@@ -647,7 +647,7 @@ public class TutorialManager : MonoBehaviour
 				{
 					for(int y = 0; y < 3; y ++)
 					{
-						model.Grid.GetTile(x,y).Type = 2;
+						model.Grid.GetTile(x,y).Type = (int)TileType.Obstacle;
 					}
 				}
 				
@@ -676,7 +676,7 @@ public class TutorialManager : MonoBehaviour
 				{
 					for(int y = 0; y < 3; y ++)
 					{
-						model.Grid.GetTile(x,y).Type = 2;
+						model.Grid.GetTile(x,y).Type = (int)TileType.Obstacle;
 					}
 				}
 				
@@ -702,7 +702,7 @@ public class TutorialManager : MonoBehaviour
 				{
 					for(int y = 0; y < 3; y ++)
 					{
-						model.Grid.GetTile(x,y).Type = 2;
+						model.Grid.GetTile(x,y).Type = (int)TileType.Obstacle;
 					}
 				}
 				
@@ -732,16 +732,16 @@ public class TutorialManager : MonoBehaviour
 			{
 				for(int y = 0; y < 2; y ++)
 				{
-					model.Grid.GetTile(x,y).Type = 2;
+					model.Grid.GetTile(x,y).Type = (int)TileType.Obstacle;
 				}
 			}
 			
-			model.Grid.GetTile(0,2).Type = 6;
-			model.Grid.GetTile(3,2).Type = 3;
+			model.Grid.GetTile(0,2).Type = (int)TileType.Catapult;
+			model.Grid.GetTile(3,2).Type = (int)TileType.Split;
 			
-			model.Grid.GetTile(1,1).Type = 2;
-			model.Grid.GetTile(1,2).Type = 2;
-			model.Grid.GetTile(1,3).Type = 2;
+			model.Grid.GetTile(1,1).Type = (int)TileType.Obstacle;
+			model.Grid.GetTile(1,2).Type = (int)TileType.Obstacle;
+			model.Grid.GetTile(1,3).Type = (int)TileType.Obstacle;
 			
 			MonsterBallUnit unit = model.AddUnit(players[0], 2, 4);
 			model.Grid.GetTile(0,3).PoseUnit(unit);

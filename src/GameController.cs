@@ -524,8 +524,7 @@ public class GameController : MonoBehaviour
 	
 	public void LoadGame()
 	{
-		XmlDocument savedGame = SavedGameDoc;
-		XmlNode game = savedGame.SelectSingleNode("//game");
+		XmlNode game = SavedGameDoc.SelectSingleNode("//game");
 		Mode = (PlayerMode)Convert.ToInt32( game.Attributes["mode"].Value );
 		LevelManager.Instance.ActiveIndex = Convert.ToInt32( game.Attributes["levelInd"].Value );
 		ClearSavedGame();
