@@ -1,5 +1,3 @@
-using UnityEngine;
-
 // the field declarations of ExplosionScript (its constructor sets their defaults)
 public partial class ExplosionScript
 {
