@@ -37,7 +37,7 @@ public class DownloadMapsScreen : MonoBehaviour,IScrollListDispatcher
 	float popupAnimationTime = 0;
 	
 	Material[] originalMaterialsToFade;
-	FadeMaterials fM;
+	FadeMaterials fadeMaterials;
 	
 	MonsterBallModel.LevelDescription[] descriptions;
 	
@@ -54,10 +54,10 @@ public class DownloadMapsScreen : MonoBehaviour,IScrollListDispatcher
 	
 	void Awake()
 	{
-		fM = GetComponent(typeof(FadeMaterials)) as FadeMaterials;
-		if (fM!=null)
+		fadeMaterials = GetComponent(typeof(FadeMaterials)) as FadeMaterials;
+		if (fadeMaterials!=null)
 		{
-			originalMaterialsToFade = fM.materialsToFade;
+			originalMaterialsToFade = fadeMaterials.materialsToFade;
 		}
 	}
 	
@@ -161,7 +161,7 @@ public class DownloadMapsScreen : MonoBehaviour,IScrollListDispatcher
 			ClearObjects();
 		}
 		
-		Material[] mats = new Material[fM.materialsToFade.Length+descriptions.Length];
+		Material[] mats = new Material[fadeMaterials.materialsToFade.Length+descriptions.Length];
 		GameObject[] objects = new GameObject[descriptions.Length];
 		int i = 0;
 		
@@ -192,8 +192,8 @@ public class DownloadMapsScreen : MonoBehaviour,IScrollListDispatcher
 			i++;
 		}
 		
-		fM.materialsToFade.CopyTo(mats,descriptions.Length);
-		fM.materialsToFade = mats;
+		fadeMaterials.materialsToFade.CopyTo(mats,descriptions.Length);
+		fadeMaterials.materialsToFade = mats;
 		
 		controller.objects = objects;
 		
@@ -224,8 +224,8 @@ public class DownloadMapsScreen : MonoBehaviour,IScrollListDispatcher
 	
 	void ClearObjects()
 	{
-		FadeMaterials fM = GetComponent(typeof(FadeMaterials)) as FadeMaterials;
-		fM.materialsToFade = originalMaterialsToFade;
+		FadeMaterials fadeMaterials = GetComponent(typeof(FadeMaterials)) as FadeMaterials;
+		fadeMaterials.materialsToFade = originalMaterialsToFade;
 		
 		foreach (GameObject o in controller.objects)
 		{

@@ -106,7 +106,7 @@ public class GameMenu : MonoBehaviour, IMessageSubscriber, IUnityEventHandler, I
 			Camera.main.SendMessage("EnableCameraControl");
 			AchievementScreen.ClearJustGainedAchievements ();
 			ArrayList achievementIDs = new ArrayList ();
-			achievementIDs.Add (10);
+			achievementIDs.Add ((int)AchievementMessage.AchievementReached);
 			MessageBroker.Instance.AddSubscriber ("AchievementReachedMessages", this, achievementIDs);
 
 			StartCoroutine(StartGame());

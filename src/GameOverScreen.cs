@@ -57,14 +57,14 @@ public class GameOverScreen : MonoBehaviour, IGUIAlign
 		if(animationTime <= 3.0f)
 		{
 			animationTime += Time.deltaTime * 2.4f;
-			float s = Tween.easeOutElastic(0.2f, 1, animationTime - 0.5f);
-			float c = Tween.easeOutElastic(0.2f, 0.8f, animationTime);
-			gameOverText.localScale = new Vector3(s, c, 1);
+			float scaleX = Tween.easeOutElastic(0.2f, 1, animationTime - 0.5f);
+			float scaleY = Tween.easeOutElastic(0.2f, 0.8f, animationTime);
+			gameOverText.localScale = new Vector3(scaleX, scaleY, 1);
 		}
 		else if(animationTime <= 4.0f)
 		{
 			animationTime += Time.deltaTime * 1.0f;
-			float playedAnimation = Tween.easeOutElastic(-0.16f, -1.5f, animationTime - 3.0f);
+			float playerY = Tween.easeOutElastic(-0.16f, -1.5f, animationTime - 3.0f);
 			
 			if (Interrupted) {
 				animating = false;
@@ -73,24 +73,24 @@ public class GameOverScreen : MonoBehaviour, IGUIAlign
 
 			if(draw)
 			{
-				player1.localPosition = new Vector3(player1.localPosition.x, playedAnimation, player1.localPosition.z);
-				player2.localPosition = new Vector3(player2.localPosition.x, playedAnimation, player2.localPosition.z);
+				player1.localPosition = new Vector3(player1.localPosition.x, playerY, player1.localPosition.z);
+				player2.localPosition = new Vector3(player2.localPosition.x, playerY, player2.localPosition.z);
 			}
 			else if(winPlayer == firstPlayer)
 			{
-				player2.localPosition = new Vector3(player2.localPosition.x, playedAnimation, player2.localPosition.z);
+				player2.localPosition = new Vector3(player2.localPosition.x, playerY, player2.localPosition.z);
 			}
 			else
 			{
-				player1.localPosition = new Vector3(player1.localPosition.x, playedAnimation, player1.localPosition.z);
+				player1.localPosition = new Vector3(player1.localPosition.x, playerY, player1.localPosition.z);
 			}
 		}
 		else if(animationTime <= 7.0f)
 		{
 			animationTime += Time.deltaTime * 2.4f;
-			float r = Tween.easeOutElastic(0.2f, 1, animationTime - 4.5f);
-			float f = Tween.easeOutElastic(0.2f, 1, animationTime - 4.0f);
-			rating.transform.localScale = new Vector3(r, f, 1);
+			float scaleX = Tween.easeOutElastic(0.2f, 1, animationTime - 4.5f);
+			float scaleY = Tween.easeOutElastic(0.2f, 1, animationTime - 4.0f);
+			rating.transform.localScale = new Vector3(scaleX, scaleY, 1);
 		}
 		else
 		{
@@ -217,8 +217,7 @@ public class GameOverScreen : MonoBehaviour, IGUIAlign
 			i++;
 		}
 		controller.objects = objects;
-		int index = 0;
-		SendMessage("InitScrollList", index);
+		SendMessage("InitScrollList", 0);
 	}
 	
 	private void ClearAchievements() {

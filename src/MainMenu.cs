@@ -35,10 +35,10 @@ public class MainMenu : MonoBehaviour, IGUIAlign
 		{
 		 	popupAnimationTime += Time.deltaTime * 2.4f;
 		 
-			float moveY = Tween.easeOutElastic(0.2f, 1.3f, popupAnimationTime);
-			float scaleY = Tween.easeOutElastic(0.2f, 1.3f, popupAnimationTime - 0.5f);
+			float scaleY = Tween.easeOutElastic(0.2f, 1.3f, popupAnimationTime);
+			float scaleX = Tween.easeOutElastic(0.2f, 1.3f, popupAnimationTime - 0.5f);
 		
-		 	popupPanel.transform.localScale = new Vector3(scaleY, moveY, 1);
+		 	popupPanel.transform.localScale = new Vector3(scaleX, scaleY, 1);
 		 	
 		 	if(popupAnimationTime >= 2.0f)
 		 		popupAnimating = 0;
@@ -164,18 +164,18 @@ public class MainMenu : MonoBehaviour, IGUIAlign
 	public void AlignElements() {
 		Camera guiCamera = GUIController.Instance.GUICamera;
 		
-		Vector3 position;
-		Vector3 position2;
-		Transform position3;
+		Vector3 leftEdge;
+		Vector3 rightEdge;
+		Transform popupTransform;
 		
-		position = guiCamera.ScreenToWorldPoint(new Vector3(0, 0, guiCamera.nearClipPlane));
-		position2 = guiCamera.ScreenToWorldPoint(new Vector3(Screen.width, 0, guiCamera.nearClipPlane));
+		leftEdge = guiCamera.ScreenToWorldPoint(new Vector3(0, 0, guiCamera.nearClipPlane));
+		rightEdge = guiCamera.ScreenToWorldPoint(new Vector3(Screen.width, 0, guiCamera.nearClipPlane));
 				
-		quitButton.transform.position = new Vector3(quitButton.transform.position.x, quitButton.transform.position.y, position.z - 0.4f);
-		versionText.position = new Vector3(versionText.position.x, versionText.position.y, position2.z + 0.3f);
-		buyFullButton.transform.position = new Vector3(buyFullButton.transform.position.x, buyFullButton.transform.position.y, position.z - 1.6f);
-		position3 = popupPanel.transform;	
-		position3.position = new Vector3(position3.position.x, position3.position.y, position2.z + popupPanel.renderer.bounds.extents.z + 0.2f);
+		quitButton.transform.position = new Vector3(quitButton.transform.position.x, quitButton.transform.position.y, leftEdge.z - 0.4f);
+		versionText.position = new Vector3(versionText.position.x, versionText.position.y, rightEdge.z + 0.3f);
+		buyFullButton.transform.position = new Vector3(buyFullButton.transform.position.x, buyFullButton.transform.position.y, leftEdge.z - 1.6f);
+		popupTransform = popupPanel.transform;	
+		popupTransform.position = new Vector3(popupTransform.position.x, popupTransform.position.y, rightEdge.z + popupPanel.renderer.bounds.extents.z + 0.2f);
 	
 	}
 	#endregion

@@ -141,8 +141,8 @@ public static class MapSaveLoad
     private static void LoadBallsForEditor(XmlDocument xmldoc, MBModel model)
     {
         XmlNode ballsNode = xmldoc.SelectSingleNode("//level/balls");
-        Player pl1 = new Player(1, "green", "green", 0);
-        Player pl2 = new Player(2, "red", "red", 0);
+        Player greenPlayer = new Player(1, "green", "green", 0);
+        Player redPlayer = new Player(2, "red", "red", 0);
         foreach (XmlNode node in ballsNode.ChildNodes)
         {
             int tileId = Convert.ToInt32(node.Attributes["t"].Value);
@@ -151,11 +151,11 @@ public static class MapSaveLoad
             MonsterBallUnit unit = null;
             if (ownerId == 1)
             {
-                unit = model.AddUnit(pl1, 2, 5);
+                unit = model.AddUnit(greenPlayer, MonsterBallInit.maxUnitAP, 5);
             }
             else
             {
-                unit = model.AddUnit(pl2, 2, 5);
+                unit = model.AddUnit(redPlayer, MonsterBallInit.maxUnitAP, 5);
             }
             tile.PoseUnit(unit);            
         }

@@ -18,17 +18,17 @@ public class MapSelectScreen : MonoBehaviour, IScrollListDispatcher
 	public Transform bottomPosition;
 
 	Material[] originalMaterialsToFade;
-	FadeMaterials fM;
+	FadeMaterials fadeMaterials;
 
 	int currentIndex;
 
 	void Awake()
 	{
 		Instance = this;
-		fM = GetComponent(typeof(FadeMaterials)) as FadeMaterials;
-		if (fM!=null)
+		fadeMaterials = GetComponent(typeof(FadeMaterials)) as FadeMaterials;
+		if (fadeMaterials!=null)
 		{
-			originalMaterialsToFade = fM.materialsToFade;
+			originalMaterialsToFade = fadeMaterials.materialsToFade;
 		}
 	}
 
@@ -53,7 +53,7 @@ public class MapSelectScreen : MonoBehaviour, IScrollListDispatcher
 		}
 
 		IList levels = LevelManager.Instance.Levels;
-		Material[] mats = new Material[fM.materialsToFade.Length+levels.Count];
+		Material[] mats = new Material[fadeMaterials.materialsToFade.Length+levels.Count];
 		GameObject[] objects = new GameObject[levels.Count];
 
 		for (int i=0;i<levels.Count;i++)
@@ -84,8 +84,8 @@ public class MapSelectScreen : MonoBehaviour, IScrollListDispatcher
 			mats[i] = icon.icon.renderer.material;
 		}
 
-		fM.materialsToFade.CopyTo(mats,levels.Count);
-		fM.materialsToFade = mats;
+		fadeMaterials.materialsToFade.CopyTo(mats,levels.Count);
+		fadeMaterials.materialsToFade = mats;
 
 		controller.objects = objects;
 
@@ -102,7 +102,7 @@ public class MapSelectScreen : MonoBehaviour, IScrollListDispatcher
 
 	void ClearObjects()
 	{
-		fM.materialsToFade = originalMaterialsToFade;
+		fadeMaterials.materialsToFade = originalMaterialsToFade;
 
 		foreach (GameObject o in controller.objects)
 		{
