@@ -50,8 +50,8 @@ namespace ActiveModel
 			XmlNode root = xmlDoc.SelectSingleNode("//root");
 			
 			// create an instance of whatever is specified in the type attr
-			string t = root.Attributes.GetNamedItem("type").Value;
-			BaseModel model = CreateInstanceOfType(t);
+			string typeName = root.Attributes.GetNamedItem("type").Value;
+			BaseModel model = CreateInstanceOfType(typeName);
 			
 			if (model != null)
 			{
@@ -108,8 +108,7 @@ namespace ActiveModel
 		
 		private string OpenRoot()
 		{
-			string s = "<root type=\"" + this.GetType().ToString() + "\">";
-			return s;
+			return "<root type=\"" + this.GetType().ToString() + "\">";
 		}
 		
 		private string CloseRoot()
@@ -337,16 +336,14 @@ namespace ActiveModel
 			
 			BaseModel o = null;
 			
-			object oo = oldValue;
-			
-			if (oo == null)
+			if (oldValue == null)
 			{
 				string type = node.Attributes["type"].Value;
 				o = CreateInstanceOfType(type);
 			}
 			else
 			{
-				o = oo as BaseModel;
+				o = oldValue as BaseModel;
 			}
 			
 			if (o != null)
@@ -373,15 +370,15 @@ namespace ActiveModel
 			{
 				ArrayList list;
 
-				object oo = field.GetValue(this);
+				object oldValue = field.GetValue(this);
 					
-				if (oo == null)
+				if (oldValue == null)
 				{
 					list = new ArrayList();
 				}
 				else
 				{
-					list = oo as ArrayList;
+					list = oldValue as ArrayList;
 				}
 				
 				if (node.ChildNodes.Count > 0)
@@ -399,10 +396,10 @@ namespace ActiveModel
 					
 					for(int i = 0; i < node.ChildNodes.Count; i++)
 					{
-						XmlNode nn = node.ChildNodes.Item(i);
-						int indexVal = Convert.ToInt32(nn.Attributes["i"].Value);
+						XmlNode elementNode = node.ChildNodes.Item(i);
+						int indexVal = Convert.ToInt32(elementNode.Attributes["i"].Value);
 						
-						list[indexVal] = InternalSetModelValue(nn, list[indexVal]);
+						list[indexVal] = InternalSetModelValue(elementNode, list[indexVal]);
 					}
 				}
 								

@@ -100,18 +100,18 @@ namespace NetworkedCombatEngine
 		{
 		}
 
-		private void APSetter(int val, bool removePalyerAP)
+		private void APSetter(int val, bool removePlayerAP)
 		{
 			if(this.IsDead())
 				return;
 
-			int oldAP=removePalyerAP ? this.AP : this.PersonalAP;
+			int oldAP=removePlayerAP ? this.AP : this.PersonalAP;
 			if(val <= oldAP)
 			{
 				this.ap=val;
 
 				int dif=oldAP - val;
-				this.ProcessAPLoss(dif, removePalyerAP);
+				this.ProcessAPLoss(dif, removePlayerAP);
 			}
 			else
 				throw new Exception("You cannot increase the AP of units now!");

@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 
 namespace NetworkedCombatEngine
@@ -16,7 +15,7 @@ namespace NetworkedCombatEngine
 		private void ServerRemovePlayer(Hashtable args)
 		{
 			if(Combat.OwnerId == GetInt(args["_ufrom"]) || GetInt(args["id"]) == GetInt(args["_ufrom"]))
-				Combat.PlayerManager.RemovePlayer(Convert.ToInt32(GetInt(args["id"])));
+				Combat.PlayerManager.RemovePlayer(GetInt(args["id"]));
 		}
 
 		private void ServerStartTheGame(Hashtable args)
