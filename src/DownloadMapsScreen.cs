@@ -224,7 +224,6 @@ public class DownloadMapsScreen : MonoBehaviour,IScrollListDispatcher
 	
 	void ClearObjects()
 	{
-		FadeMaterials fadeMaterials = GetComponent(typeof(FadeMaterials)) as FadeMaterials;
 		fadeMaterials.materialsToFade = originalMaterialsToFade;
 		
 		foreach (GameObject o in controller.objects)
